@@ -1,0 +1,129 @@
+using DalriRen.Common.Helpers;
+using DalriRen.Common.Interfaces.IViews;
+using DalriRen.Common.Interfaces.IViewModels;
+using DalriRen.CustomControls;
+using DalriRen.ViewModel;
+using DalriRen.Views;
+using Hardcodet.Wpf.TaskbarNotification;
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace DalriRen.Views
+{
+    /// <summary>
+    /// Interaction logic for HomeView.xaml
+    /// </summary>
+    public partial class HomeView : BaseUserControl, IHomeView
+    {
+        public HomeView()
+        {
+            InitializeComponent();
+            this.DataContextChanged += HomeView_DataContextChanged;
+        }
+
+        private DispatcherTimer closeTimer;
+
+        private void CloseTimer_Tick(object sender, EventArgs e)
+        {
+            myPopover.IsOpen = false;
+            closeTimer.Stop();
+        }
+
+        private void HomeView_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            // Only contexts that raise PropertyChanged are followed; any other data context leaves
+            // the feedback hint unconnected.
+            if (e.NewValue is INotifyPropertyChanged newContext)
+            {
+                newContext.PropertyChanged += Vm_PropertyChanged;
+            }
+        }
+
+        private void Vm_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsFeedbackVisible")
+            {
+                // The flag is read by reflection, so the view needs no reference to the view model
+                // type; a context without this property is ignored.
+                var prop = sender.GetType().GetProperty("IsFeedbackVisible");
+                if (prop != null)
+                {
+                    bool isVisible = (bool)prop.GetValue(sender);
+                    // PropertyChanged may be raised off the UI thread, and the popover must be
+                    // touched on the dispatcher.
+                    Dispatcher.Invoke(() =>
+                    {
+                        if (isVisible) ShowPopoverAuto();
+                    });
+                }
+            }
+        }
+
+        private void ShowPopoverAuto()
+        {
+            // The hint appears once per user: the setting is saved as soon as the popover opens,
+            // so later visibility changes do nothing.
+            if (Properties.Settings.Default.HasPopoverShown)
+            {
+                return;
+            }
+            ;
+            // Loaded priority defers opening until layout has run, so the popup is placed against
+            // an already measured button.
+            Dispatcher.InvokeAsync(() =>
+            {
+                myPopover.HorizontalOffset = 123;
+                myPopover.VerticalOffset = 25;
+                myPopover.IsOpen = true;
+                Properties.Settings.Default.HasPopoverShown = true;
+                Properties.Settings.Default.Save();
+
+                // One timer is created and reused; stopping before starting restarts the full ten
+                // seconds instead of keeping an earlier countdown.
+                if (closeTimer == null)
+                {
+                    closeTimer = new DispatcherTimer();
+                    closeTimer.Interval = TimeSpan.FromSeconds(10);
+                    closeTimer.Tick += (s, e) =>
+                    {
+                        myPopover.IsOpen = false;
+                        closeTimer.Stop();
+                    };
+                }
+
+                closeTimer.Stop();
+                closeTimer.Start();
+
+            }, DispatcherPriority.Loaded);
+        }
+
+        private void ShowPopover_Click(object sender, RoutedEventArgs e)
+        {
+           ShowFeedbackPopup();
+        }
+
+        /// <summary>
+        /// Opens the feedback window without blocking, centred on the main window and kept off the
+        /// taskbar; always returns true.
+        /// </summary>
+        public bool ShowFeedbackPopup()
+        {
+            var View = new AddFeedBack();
+            var viewModel = IoC.Get<IMainViewModel>();
+            var addFeedBackViewModel = new AddFeedBackViewModel(View, viewModel);
+
+            var newWindow = new DalriRen.Views.AddFeedBack
+            {
+                DataContext = addFeedBackViewModel,
+                Owner = Application.Current.MainWindow,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ShowInTaskbar = false
+            };
+            newWindow.Show();
+            return true;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using DalriRen.Common.Helpers;
+using DalriRen.Common.Interfaces.IViews;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace DalriRen.Views
+{
+    /// <summary>
+    /// Interaction logic for SettingsView.xaml
+    /// </summary>
+    public partial class SettingsView : BaseUserControl, ISettingsView
+    {
+        public SettingsView()
+        {
+            InitializeComponent();
+            DelayedLoad();
+        }
+
+        /// <summary>
+        /// Complement of MainView: with auto-network off, the two-second Wi-Fi reload starts only
+        /// once this view is constructed, and each new instance starts its own timer.
+        /// </summary>
+        private async void DelayedLoad()
+        {
+            if (!IoC.Get<Common.Interfaces.ILocalData.ILocalMiscData>().GetAutoNetworkMainEnable())
+            {
+                var timer = new DispatcherTimer
+                {
+                    Interval = TimeSpan.FromSeconds(2)
+                };
+                timer.Tick += (s, e) =>
+                {
+                    IoC.Get<Common.Interfaces.IViewModels.ISettingsViewModel>().LoadWifiNetworks();
+                };
+                timer.Start();
+            }
+        }
+    }
+}
