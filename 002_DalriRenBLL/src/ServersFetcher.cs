@@ -212,7 +212,7 @@ namespace DalriRen.BLL
             {
                 // A 401 keeps its exact message so callers can tell an expired token from other
                 // failures.
-                if (e.Message == "HTTP Error: 401")
+                if (e.Message.StartsWith("API call failed with HTTP 401"))
                 {
                     return new ResponseRoot<List<ProductPackages>>
                     {

@@ -1,6 +1,5 @@
 using DalriRen.Common.Interfaces;
 using DalriRen.Common.Models;
-using DalriRen.Common.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,7 @@ namespace DalriRen.Data.Local
     /// Every getter returns the live object held in the shared static Settings. Changing a returned
     /// list alters the cache without writing the file until some setter saves.
     /// </summary>
-    public class MiscStorage : StorageBase, ILocalData.ILocalMiscData
+    public class MiscStorage : StorageBase, Common.Interfaces.ILocalData.ILocalMiscData
     {
         public List<string> GetAvailableProtocols()
         {

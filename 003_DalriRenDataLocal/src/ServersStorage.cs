@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace DalriRen.Data.Local
 {
-	public class ServersStorage : StorageBase, ILocalData.ILocalServers
+	public class ServersStorage : StorageBase, Common.Interfaces.ILocalData.ILocalServers
 	{
 		public List<ServerGroup> GetServerCollection()
 		{

@@ -1,4 +1,3 @@
-using DalriRen.Common.Log;
 using DalriRen.Common.Models;
 using System;
 using System.Collections.Generic;

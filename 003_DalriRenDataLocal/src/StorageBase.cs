@@ -1,4 +1,3 @@
-using DalriRen.Common.Log;
 using System;
 using System.IO;
 

@@ -3,7 +3,7 @@ using DalriRen.Common.Models;
 
 namespace DalriRen.Data.Local
 {
-	public class UserStorage : StorageBase, ILocalData.ILocalUserData
+	public class UserStorage : StorageBase, Common.Interfaces.ILocalData.ILocalUserData
 	{
 		public void ClearAll()
 		{

@@ -17,7 +17,7 @@ namespace DalriRen.Data.Remote
         /// All endpoint URLs in derived classes are built by appending a path to this value, so it
         /// must not end with a slash.
         /// </summary>
-        protected string BaseUrl => "https://api.vpnprovider.example/v2";
+        protected string BaseUrl => Constants.ApiUrl;
         protected const string Platform = "windows";
         protected const string PlatformKey = "x-platform";
         /// <summary>

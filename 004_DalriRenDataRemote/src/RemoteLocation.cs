@@ -10,7 +10,7 @@ namespace DalriRen.Data.Remote
     public class RemoteLocation : RemoteBase, IRemoteLocation
     {
         #region Variables     
-        private string FetchLocationUrl => "http://ip-api.com/json";
+        private string FetchLocationUrl => Constants.LocationUrl;
 
         #endregion
         /// <summary>

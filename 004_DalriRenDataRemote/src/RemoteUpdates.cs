@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace DalriRen.Data.Remote
 {
-    public class RemoteUpdates : RemoteBase, IRemoteData.IRemoteUpdates
+    public class RemoteUpdates : RemoteBase, Common.Interfaces.IRemoteData.IRemoteUpdates
     {
         #region Properties
 

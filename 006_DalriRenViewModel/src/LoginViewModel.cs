@@ -5,7 +5,6 @@ using DalriRen.Common.Interfaces.ILocalData;
 using DalriRen.Common.Interfaces.IViewModels;
 using DalriRen.Common.Interfaces.IViews;
 using DalriRen.Common.Models;
-using DalriRen.Locals;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -14,9 +13,7 @@ using VPN;
 using VPN.Common.Helpers;
 using VPN.Common.Models;
 using System.Net.NetworkInformation;
-using VPN.Server;
 using System.Windows.Input;
-using VPN.Util;
 using System.Net.Http;
 
 namespace DalriRen.ViewModel
@@ -93,7 +90,7 @@ namespace DalriRen.ViewModel
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.Timeout = TimeSpan.FromSeconds(3);
-                    var response = await httpClient.GetAsync("https://www.google.com");
+                    var response = await httpClient.GetAsync(Constants.CheckUrl);
                     isNetworkConnected = response.IsSuccessStatusCode;
                 }
             }

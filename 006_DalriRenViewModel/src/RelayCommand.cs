@@ -42,4 +42,33 @@ namespace DalriRen.ViewModel
             _execute();
         }
     }
+
+    /// <summary>
+    /// A command whose action takes the command parameter, cast to T (default when it is not a T).
+    /// </summary>
+    public class RelayCommand<T> : ICommand
+    {
+        private readonly Action<T> _execute;
+
+        public RelayCommand(Action<T> execute)
+        {
+            _execute = execute ?? throw new ArgumentNullException("execute");
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        public void Execute(object parameter)
+        {
+            _execute(parameter is T value ? value : default(T));
+        }
+    }
 }

@@ -5,16 +5,13 @@ using DalriRen.Common.Interfaces.ILocalData;
 using DalriRen.Common.Interfaces.IViewModels;
 using DalriRen.Common.Interfaces.IViews;
 using DalriRen.Common.Models;
-using DalriRen.Locals;
 using System;
 using System.Threading.Tasks;
 using VPN;
 using VPN.Common.Helpers;
 using VPN.Common.Models;
 using System.Net.NetworkInformation;
-using VPN.Server;
 using System.Windows.Input;
-using VPN.Util;
 
 namespace DalriRen.ViewModel
 {

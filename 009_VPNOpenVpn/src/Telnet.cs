@@ -4,6 +4,7 @@ namespace VPN.OpenVpn
     using System.Net;
     using System.Net.Sockets;
     using System.Text;
+    using System.Threading;
     using System.Threading.Tasks;
     using VPN.Common.Exceptions;
 
@@ -56,8 +57,8 @@ namespace VPN.OpenVpn
         }
 
         /// <summary>
-        /// Tries up to 6 times in quick succession with no delay, then throws. On success it turns
-        /// on log and state messages so the status checks see them.
+        /// Tries up to 6 times, half a second apart so the starting process can open the port, then
+        /// throws. On success it turns on log and state messages so the status checks see them.
         /// </summary>
         internal static Telnet ConnectTelnet(int telnetPort)
         {
@@ -79,6 +80,7 @@ namespace VPN.OpenVpn
                     if (counter > 5)
                         throw new OpenVpnException("Unable to open desired port");
                     counter++;
+                    Thread.Sleep(500);
                 }
             }
             if (telnet != null)

@@ -1,0 +1,9 @@
+namespace DalriRen.Common.Enums
+{
+    public enum DependencyLife
+    {
+        Singleton,
+        Transient,
+        Scoped
+    }
+}

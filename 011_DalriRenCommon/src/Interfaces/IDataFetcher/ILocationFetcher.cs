@@ -1,0 +1,10 @@
+using DalriRen.Common.Models;
+using System.Threading.Tasks;
+
+namespace DalriRen.Common.Interfaces.IDataFetcher
+{
+    public interface ILocationFetcher
+    {
+        Task<Location> FetchLocation();
+    }
+}

@@ -1,0 +1,11 @@
+using DalriRen.Common.Models;
+using System.Threading.Tasks;
+
+namespace DalriRen.Common.Interfaces.IDataFetcher
+{
+    public interface IUpdateFetcher
+    {
+        Task<AppUpdate> FetchUpdates();
+        Task<UpgradeData> FetchUpgradeData(string token);
+    }
+}

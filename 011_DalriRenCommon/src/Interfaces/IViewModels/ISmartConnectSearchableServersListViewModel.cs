@@ -1,0 +1,6 @@
+namespace DalriRen.Common.Interfaces.IViewModels
+{
+    public interface ISmartConnectSearchableServersListViewModel : IServersListViewModel
+    {
+    }
+}

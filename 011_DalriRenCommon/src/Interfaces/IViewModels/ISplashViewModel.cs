@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace DalriRen.Common.Interfaces.IViewModels
+{
+    public interface ISplashViewModel : IViewModel
+    {
+        Task Initialize();
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalriRen.Common.Interfaces.IViewModels
+{
+    public interface IViewModel
+    {
+        void Reset();
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalriRen.Common.Interfaces.IViews
+{
+    public interface ISignUpView : IView
+    {
+        void ClearPassword();
+    }
+}

@@ -1,0 +1,6 @@
+namespace DalriRen.Common.Interfaces.IViews
+{
+    public interface ISplashView : IView
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalriRen.Common.Models
+{
+    public class AppVersionData
+    {
+        public string FileName { get; set; }
+    }
+}

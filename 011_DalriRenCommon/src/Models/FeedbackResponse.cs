@@ -1,0 +1,8 @@
+namespace DalriRen.Common.Models
+{
+    public class FeedbackResponse
+    {
+        public bool? status { get; set; }
+        public string message { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalriRen.Common.Models
+{
+    public class ProductFeatures
+    {
+        public string title { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalriRen.Common.Models
+{
+    public class Subject
+    {
+        public int Id { get; set; }
+        public string Title { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalriRen.Common.Models
+{
+    public class UpgradeProtocolData
+    {
+        public UpgradeFeatureData Wireguard { get; set; }
+    }
+}
