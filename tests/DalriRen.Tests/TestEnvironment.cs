@@ -94,9 +94,12 @@ namespace DalriRen.Tests
 
         /// <summary>
         /// A copy of the fake openvpn in a folder of its own, executable, with the password it takes.
+        /// Earlier managers are finalized first: ~VpnManager stops every process named openvpn.
         /// </summary>
         public static string FakeOpenVpn(string password)
         {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Environment.SetEnvironmentVariable("FAKE_OPENVPN_PASSWORD", password);
             var folder = Directory.CreateDirectory(Path.Combine(Folder, Guid.NewGuid().ToString("N"))).FullName;
             var path = Path.Combine(folder, "openvpn");
