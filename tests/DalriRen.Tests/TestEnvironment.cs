@@ -83,6 +83,17 @@ namespace DalriRen.Tests
             IoC.Get<ILocalUserData>().ClearAll();
         }
 
+        public static void WaitFor(Func<bool> condition, int seconds = 20)
+        {
+            var stopwatch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (stopwatch.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException();
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
         public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -94,12 +105,9 @@ namespace DalriRen.Tests
 
         /// <summary>
         /// A copy of the fake openvpn in a folder of its own, executable, with the password it takes.
-        /// Earlier managers are finalized first: ~VpnManager stops every process named openvpn.
         /// </summary>
         public static string FakeOpenVpn(string password)
         {
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             Environment.SetEnvironmentVariable("FAKE_OPENVPN_PASSWORD", password);
             var folder = Directory.CreateDirectory(Path.Combine(Folder, Guid.NewGuid().ToString("N"))).FullName;
             var path = Path.Combine(folder, "openvpn");

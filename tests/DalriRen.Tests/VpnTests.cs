@@ -9,7 +9,8 @@ using ErrorEventArgs = VPN.Common.EventArgs.ErrorEventArgs;
 namespace DalriRen.Tests
 {
     /// <summary>
-    /// The VPN engine through VpnManager, as the service calls it.
+    /// The VPN engine through VpnManager, as the service calls it. A manager done with is not
+    /// finalized: ~VpnManager stops every process named openvpn, the next test's fake too.
     /// </summary>
     public class VpnTests
     {
@@ -43,6 +44,7 @@ namespace DalriRen.Tests
             manager.ConnectVpn(OpenVpnProperties(exe, true), new Credentials { Username = "demo@example.com", Password = "secret" });
             events.Wait<ConnectedEventArgs>("OnConnected");
             manager.DisconnectVpn();
+            GC.SuppressFinalize(manager);
 
             Assert.Equal(new[] { "OnConnecting", "OnConnected", "OnDisconnected" }, events.Names);
             Assert.True(events.Wait<DisconnectedEventArgs>("OnDisconnected").IsRequested);
@@ -62,7 +64,7 @@ namespace DalriRen.Tests
             manager.ConnectVpn(OpenVpnProperties(exe, false), new Credentials { Username = "demo@example.com", Password = "wrong" });
 
             Assert.Contains("AUTH_FAILED", events.Wait<ErrorEventArgs>("OnDialError").Message);
-            GC.KeepAlive(manager);
+            GC.SuppressFinalize(manager);
             Assert.Contains("--route 0.0.0.0 0.0.0.0", File.ReadAllText(Path.Combine(Path.GetDirectoryName(exe), "openvpn.args")));
             Assert.Equal(new[] { "OnConnecting", "OnDialError" }, events.Names);
         }

@@ -1,0 +1,78 @@
+using DalriRen.Common.Enums;
+using DalriRen.Common.Helpers;
+using DalriRen.Common.Interfaces.ILocalData;
+using DalriRen.Common.Interfaces.IViewModels;
+using DalriRen.Common.Models;
+using DalriRen.ViewModel;
+using System.Linq;
+using System.Threading.Tasks;
+using VPN.Common.EventArgs;
+using Xunit;
+using ErrorEventArgs = VPN.Common.EventArgs.ErrorEventArgs;
+
+namespace DalriRen.Tests
+{
+    /// <summary>
+    /// HomeViewModel dialling through the service connection (a test double) and following its events.
+    /// </summary>
+    public class HomeTests
+    {
+        [Fact]
+        public async Task ConnectFollowsTheServerAndTheStoredSettings()
+        {
+            await TestEnvironment.SignIn();
+            var misc = IoC.Get<ILocalMiscData>();
+            misc.SetSelectedProtocol("Auto");
+            misc.SetSplitTunnellingStatus(true);
+            misc.SetSplitTunnelingApps(new TunnelingApp { CompleteExePath = "/opt/browser", IsSelected = true }, new TunnelingApp { CompleteExePath = "/opt/mail", IsSelected = false });
+            misc.SetIKSStatus(true);
+            var servers = IoC.Get<ILocalServers>().GetServerCollection()[0].Servers;
+            var home = (HomeViewModel)IoC.Get<IHomeViewModel>();
+
+            home.ConnectVpn(servers.First(x => x.Protocol == "UDP"));
+            var (properties, credentials) = TestEnvironment.Vpn.Connects.Last();
+            Assert.Equal("UDP", properties.Protocol);
+            Assert.Equal("127.0.0.11", properties.HostAddress);
+            Assert.Equal(1194, properties.RPort);
+            Assert.True(properties.IsSplitTunnelingEnabled);
+            Assert.Equal(new[] { "/opt/browser" }, properties.SplitTunnelingApps);
+            Assert.True(properties.IsIKSEnabled);
+            Assert.Equal(TestEnvironment.Email, credentials.Username);
+            Assert.Equal(TestEnvironment.Password, credentials.Password);
+            Assert.Equal(VpnStateUI.Connecting, home.VpnStateUI);
+
+            misc.SetSelectedProtocol("WG");
+            home.ConnectVpn(servers.First(x => x.Protocol == "WG"));
+            properties = TestEnvironment.Vpn.Connects.Last().Properties;
+            Assert.Equal("WG", properties.Protocol);
+            Assert.Equal(servers.First(x => x.Protocol == "WG").WgKey, properties.WireGuardKey);
+            Assert.Equal(misc.GetWireguardData().Key, properties.InterfaceKey);
+            Assert.Equal(misc.GetWireguardData().Ip, properties.InterfaceIP);
+        }
+
+        [Fact]
+        public async Task TheServiceEventsDriveTheState()
+        {
+            await TestEnvironment.SignIn();
+            var misc = IoC.Get<ILocalMiscData>();
+            misc.SetRedialOnDrop(true);
+            var server = IoC.Get<ILocalServers>().GetServerCollection()[0].Servers[2];
+            var home = (HomeViewModel)IoC.Get<IHomeViewModel>();
+            home.ConnectVpn(server);
+            var properties = TestEnvironment.Vpn.Connects.Last().Properties;
+
+            home.OnConnected(new ConnectedEventArgs(properties));
+            Assert.Equal(VpnStateUI.Connected, home.VpnStateUI);
+            Assert.Equal(server.ServerName, misc.GetLastConnectedServer().ServerName);
+
+            var dials = TestEnvironment.Vpn.Connects.Count;
+            home.OnDisconnected(new DisconnectedEventArgs(properties, false, false));
+            Assert.Equal(dials + 1, TestEnvironment.Vpn.Connects.Count);
+            Assert.Equal(VpnStateUI.Connecting, home.VpnStateUI);
+
+            home.OnDialError(new ErrorEventArgs(properties, "AUTH_FAILED"));
+            Assert.Equal(VpnStateUI.Disconnected, home.VpnStateUI);
+            Assert.Equal("Connection failed: AUTH_FAILED", Assert.Single(FakeView.Dialogs));
+        }
+    }
+}
