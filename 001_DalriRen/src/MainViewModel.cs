@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight.CommandWpf;
 using System.ComponentModel;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;

@@ -41,25 +41,6 @@ namespace DalriRen
             }
             else
             {
-                RunApp(false);
-            }
-
-            if (args != null && args.Length > 0 && args[0] == "--restart")
-            {
-                do
-                {
-                    Process[] processesByName = Process.GetProcessesByName("DalriRen");
-                    if (processesByName != null && processesByName.Length > 1) continue;
-                    break;
-                } while (true);
-            }
-
-            if (args != null && args.Length > 0 && args[0] == "-startup")
-            {
-                RunApp(true);
-            }
-            else
-            {
                 // A link such as dalriren:open reaches the app as open.
                 if (args.Length > 0 && args[0].StartsWith("dalriren:"))
                 {

@@ -1,6 +1,3 @@
-using DalriRen.Common.Base;
-using DalriRen.Common.MessageBoxObject;
-using DalriRen.Common.SelectedItems;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using DalriRen.Common.Interfaces.IViewModels;
 using DalriRen.CustomControls;
 using DalriRen.ViewModel;
 using DalriRen.Views;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -2,7 +2,7 @@ namespace DalriRen.Views
 {
     using Common.Helpers;
     using Common.Interfaces.IViews;
-    using Hardcodet.Wpf.TaskbarNotification;
+    using H.NotifyIcon;
     using System;
     using System.ComponentModel;
     using System.Windows.Threading;
