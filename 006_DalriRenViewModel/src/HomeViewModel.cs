@@ -45,8 +45,12 @@ namespace DalriRen.ViewModel
             LocalUserData = localUserData;
             signalRClient.Initialize(this).ContinueWith(t => Logger.Log(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
 
-            IoC.Get<ICountriesViewModel>().RefreshList("Alphabetically");
-            RecommendedList.Initialize();
+            // The lists follow the cached servers each time home shows, after a new sign-in too.
+            view.OnLoaded += (sender, e) =>
+            {
+                IoC.Get<ICountriesViewModel>().RefreshList("Alphabetically");
+                RecommendedList.Initialize();
+            };
             if (LocalMiscData.GetConnectOnLaunch())
                 ConnectVpn(IoC.Get<ISmartConnectViewModel>().ServerToConnect);
         }

@@ -37,6 +37,7 @@ namespace DalriRen.ViewModel
             {
                 LocalMiscData.SetSelectedProtocol(value);
                 IoC.Get<ICountriesViewModel>().RefreshList("Alphabetically");
+                IoC.Get<ISearchableServersListViewModel>().RefreshList(null);
                 OnPropertyChanged();
             }
         }
