@@ -75,7 +75,7 @@ namespace DalriRen
                 mainView.Activate();
             };
             if (MainHide || localMiscData.GetIsMinimizeOnStartupLaunch())
-                mainView.NotifyIcon.ForceCreate();
+                mainView.NotifyIcon.ForceCreate(false);
             else
                 mainView.Show();
 

@@ -23,6 +23,15 @@ namespace DalriRen.ViewModel
         public string Email => LocalUserData.GetUserInfo()?.Email;
         public string ProductName => LocalMiscData.GetProductData()?.ProductName;
 
+        /// <summary>
+        /// The user or the plan may have changed since the settings screen last showed.
+        /// </summary>
+        public void Refresh()
+        {
+            OnPropertyChanged(nameof(Email));
+            OnPropertyChanged(nameof(ProductName));
+        }
+
         public ICommand Upgrade => new RelayCommand(() => (IoC.Get<IUpgradeAccountViewModel>() as DialogViewModel)?.Show(false));
 
         /// <summary>

@@ -36,6 +36,7 @@ namespace DalriRen.ViewModel
             LocalMiscData = localMiscData;
             LocalUserData = localUserData;
             RemoteServers = remoteServers;
+            view.OnLoaded += (sender, e) => (Account as AccountViewModel)?.Refresh();
         }
 
         #region Screens and links

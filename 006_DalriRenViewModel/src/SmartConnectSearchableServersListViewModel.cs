@@ -28,5 +28,7 @@ namespace DalriRen.ViewModel
                 });
             }
         }
+
+        public ICommand Back => new RelayCommand(() => ChangeMainChild<ISmartConnectViewModel>());
     }
 }

@@ -1,3 +1,4 @@
+using DalriRen.Common.Helpers;
 using DalriRen.Common.Interfaces.ILocalData;
 using DalriRen.Common.Interfaces.IViewModels;
 using DalriRen.Common.Interfaces.IViews;
@@ -43,7 +44,11 @@ namespace DalriRen.ViewModel
             ? LocalMiscData.GetLastConnectedServer() ?? SmartServer
             : SmartServer ?? LocalMiscData.GetSmartConnectServer() ?? LocalMiscData.GetLastConnectedServer();
 
-        public ICommand ChooseServer => new RelayCommand(() => ChangeMainChild<ISmartConnectSearchableServersListViewModel>());
+        public ICommand ChooseServer => new RelayCommand(() =>
+        {
+            IoC.Get<ISmartConnectSearchableServersListViewModel>().RefreshList(null);
+            ChangeMainChild<ISmartConnectSearchableServersListViewModel>();
+        });
 
         public ICommand Back => new RelayCommand(() => ChangeMainChild<ISettingsViewModel>());
 

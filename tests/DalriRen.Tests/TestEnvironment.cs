@@ -147,6 +147,7 @@ namespace DalriRen.Tests
             return true;
         }
 
+        public void Load() => OnLoaded?.Invoke(this, EventArgs.Empty);
         public bool? ShowDialog() => true;
         public void ClearPassword() => PasswordCleared = true;
         public void SetOwner(IView view) { }

@@ -153,6 +153,33 @@ namespace DalriRen.Tests
         }
 
         [Fact]
+        public async Task SmartConnectChoosesFromAFilledListAndGoesBack()
+        {
+            await TestEnvironment.SignIn();
+            Misc.SetSelectedProtocol("Auto");
+            var smart = (SmartConnectViewModel)IoC.Get<ISmartConnectViewModel>();
+
+            smart.ChooseServer.Execute(null);
+            var list = Assert.IsType<SmartConnectSearchableServersListViewModel>(Main.CurrentChild);
+            Assert.NotEmpty(list.ServerList);
+            list.Back.Execute(null);
+            Assert.Same(smart, Main.CurrentChild);
+        }
+
+        [Fact]
+        public async Task TheAccountLinesFollowTheUserEachTimeSettingsShows()
+        {
+            var settings = (SettingsViewModel)IoC.Get<ISettingsViewModel>();
+            var changed = new System.Collections.Generic.List<string>();
+            ((AccountViewModel)settings.Account).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            await TestEnvironment.SignIn();
+
+            ((FakeView)settings.View).Load();
+            Assert.Equal(new[] { "Email", "ProductName" }, changed);
+            Assert.Equal(TestEnvironment.Email, ((AccountViewModel)settings.Account).Email);
+        }
+
+        [Fact]
         public void DIResolvesEveryViewModelItRegisters()
         {
             var types = new[] { typeof(IMainViewModel), typeof(IHomeViewModel), typeof(ILoginViewModel), typeof(ICountriesViewModel), typeof(IFavoriteServersViewModel),

@@ -37,7 +37,7 @@ namespace DalriRen.Views
                     Dispatcher.Invoke(Close);
                 });
             }
-            return ShowDialog();
+            return base.ShowDialog();
         }
 
         public void Close(bool result)
