@@ -25,11 +25,6 @@ namespace DalriRen.ViewModel
     /// </summary>
     public class HomeViewModel : BaseViewModel, IHomeViewModel, IEventListener
     {
-        /// <summary>
-        /// A public DNS that filters ads and trackers, pushed to the tunnel when ad-block is on.
-        /// </summary>
-        private const string AdBlockDns = "94.140.14.14";
-
         private VpnStateUI vpnStateUI;
         private bool isFeedbackVisible;
         private Server currentServer;
@@ -50,6 +45,7 @@ namespace DalriRen.ViewModel
             {
                 IoC.Get<ICountriesViewModel>().RefreshList("Alphabetically");
                 RecommendedList.Initialize();
+                IoC.Get<IFavoriteServersViewModel>().RefreshList(null);
             };
             if (LocalMiscData.GetConnectOnLaunch())
                 ConnectVpn(IoC.Get<ISmartConnectViewModel>().ServerToConnect);
@@ -98,16 +94,14 @@ namespace DalriRen.ViewModel
         #region Connection
 
         /// <summary>
-        /// Dials the server with the protocol chosen on screen and the stored settings.
+        /// Dials the server with its own protocol and the stored settings. With ad-block on the
+        /// server's DNS is used, else Google's.
         /// </summary>
         public void ConnectVpn(Server server)
         {
             if (server == null)
                 return;
 
-            var protocol = GetSelectedProtocolOnUI();
-            if (protocol == ProtocolUI.Auto.ToString())
-                protocol = ProtocolUI.Auto.ToMappedProtocolName();
             var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DalriRen");
             var programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
             var wireguard = LocalMiscData.GetWireguardData();
@@ -115,13 +109,13 @@ namespace DalriRen.ViewModel
             var properties = new VpnProperties
             {
                 HostAddress = server.Ip,
-                Protocol = protocol,
+                Protocol = server.Protocol,
                 RPort = server.Port,
                 CaFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OpenVpn", "ca.crt"),
                 TlsFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OpenVpn", "ta.key"),
                 LogFilePath = Path.Combine(dataFolder, "openvpn.log"),
                 StatusFilePath = Path.Combine(dataFolder, "openvpn.status"),
-                AdBlockDNS = LocalMiscData.GetEnableAdBlock() ? AdBlockDns : server.Dns,
+                AdBlockDNS = LocalMiscData.GetEnableAdBlock() ? server.Dns : "8.8.8.8",
                 OpenVpnExePath = Path.Combine(programFiles, "OpenVPN", "bin", "openvpn.exe"),
                 WireGuardExePath = Path.Combine(programFiles, "WireGuard", "wireguard.exe"),
                 WireGuardConfigFilePath = Path.Combine(dataFolder, "DalriRenWireGuard.conf"),

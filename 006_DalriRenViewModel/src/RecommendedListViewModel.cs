@@ -62,8 +62,8 @@ namespace DalriRen.ViewModel
         }
 
         /// <summary>
-        /// After this method, RecentLocationList holds exactly one entry, the last connected
-        /// server, and that entry can be null. A new collection is assigned, so bindings receive a
+        /// After this method, RecentLocationList holds the last connected server, or nothing before
+        /// the first connection. A new collection is assigned, so bindings receive a
         /// PropertyChanged notification rather than collection events.
         /// </summary>
         public void SetRecentLocation()
@@ -84,7 +84,8 @@ namespace DalriRen.ViewModel
                 {
                     locationList.Add(x);
                 });
-                locationList.Add(l);
+                if (l != null)
+                    locationList.Add(l);
                 RecentLocationList = new ObservableCollection<Server>(locationList);
 
 
@@ -171,6 +172,7 @@ namespace DalriRen.ViewModel
                         }
 
                         SmartServerList.Clear();
+                        SmartServerList.Add(nextSmartServer);
                     }
                     // This is set even when the queue was empty, so the smart-connect view model
                     // then holds null.

@@ -38,6 +38,7 @@ namespace DalriRen.ViewModel
                 LocalMiscData.SetSelectedProtocol(value);
                 IoC.Get<ICountriesViewModel>().RefreshList("Alphabetically");
                 IoC.Get<ISearchableServersListViewModel>().RefreshList(null);
+                IoC.Get<IRecommendedListViewModel>().Initialize();
                 OnPropertyChanged();
             }
         }

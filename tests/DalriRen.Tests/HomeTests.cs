@@ -4,6 +4,7 @@ using DalriRen.Common.Interfaces.ILocalData;
 using DalriRen.Common.Interfaces.IViewModels;
 using DalriRen.Common.Models;
 using DalriRen.ViewModel;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VPN.Common.EventArgs;
@@ -22,10 +23,11 @@ namespace DalriRen.Tests
         {
             await TestEnvironment.SignIn();
             var misc = IoC.Get<ILocalMiscData>();
-            misc.SetSelectedProtocol("Auto");
+            misc.SetSelectedProtocol("WG");
             misc.SetSplitTunnellingStatus(true);
             misc.SetSplitTunnelingApps(new TunnelingApp { CompleteExePath = "/opt/browser", IsSelected = true }, new TunnelingApp { CompleteExePath = "/opt/mail", IsSelected = false });
             misc.SetIKSStatus(true);
+            misc.SetEnableAdBlock(true);
             var servers = IoC.Get<ILocalServers>().GetServerCollection()[0].Servers;
             var home = (HomeViewModel)IoC.Get<IHomeViewModel>();
 
@@ -34,6 +36,7 @@ namespace DalriRen.Tests
             Assert.Equal("UDP", properties.Protocol);
             Assert.Equal("127.0.0.11", properties.HostAddress);
             Assert.Equal(1194, properties.RPort);
+            Assert.Equal("10.8.0.1", properties.AdBlockDNS);
             Assert.True(properties.IsSplitTunnelingEnabled);
             Assert.Equal(new[] { "/opt/browser" }, properties.SplitTunnelingApps);
             Assert.True(properties.IsIKSEnabled);
@@ -41,13 +44,33 @@ namespace DalriRen.Tests
             Assert.Equal(TestEnvironment.Password, credentials.Password);
             Assert.Equal(VpnStateUI.Connecting, home.VpnStateUI);
 
-            misc.SetSelectedProtocol("WG");
+            misc.SetEnableAdBlock(false);
             home.ConnectVpn(servers.First(x => x.Protocol == "WG"));
             properties = TestEnvironment.Vpn.Connects.Last().Properties;
             Assert.Equal("WG", properties.Protocol);
+            Assert.Equal("8.8.8.8", properties.AdBlockDNS);
             Assert.Equal(servers.First(x => x.Protocol == "WG").WgKey, properties.WireGuardKey);
             Assert.Equal(misc.GetWireguardData().Key, properties.InterfaceKey);
             Assert.Equal(misc.GetWireguardData().Ip, properties.InterfaceIP);
+        }
+
+        [Fact]
+        public async Task HomeShowingFillsRecentSmartAndFavouritesFromTheStore()
+        {
+            TestEnvironment.SignOut();
+            await TestEnvironment.SignIn();
+            var misc = IoC.Get<ILocalMiscData>();
+            misc.SetSelectedProtocol("Auto");
+            var berlin = IoC.Get<ILocalServers>().GetServerCollection()[0].Servers[1];
+            misc.SetFavorites(new List<Server> { berlin });
+            var home = (HomeViewModel)IoC.Get<IHomeViewModel>();
+            var recommended = (RecommendedListViewModel)home.RecommendedList;
+
+            ((FakeView)home.View).Load();
+            Assert.Empty(recommended.RecentLocationList);
+            Assert.Equal(berlin.ServerName, Assert.Single(IoC.Get<IFavoriteServersViewModel>().ServerList).ServerName);
+            TestEnvironment.WaitFor(() => recommended.SmartServerList?.Count > 0);
+            Assert.Equal("Germany", Assert.Single(recommended.SmartServerList).Country);
         }
 
         [Fact]

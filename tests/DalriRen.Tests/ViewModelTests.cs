@@ -145,6 +145,7 @@ namespace DalriRen.Tests
             setting.SelectedProtocol = "WG";
             Assert.True(Misc.GetRedialOnDrop());
             Assert.Equal(new[] { "Germany" }, IoC.Get<ICountriesViewModel>().ServerList.Select(x => x.Country));
+            TestEnvironment.WaitFor(() => IoC.Get<ISmartConnectViewModel>().SmartServer?.Protocol == "WG");
 
             settings.ToggleTrusted.Execute(new SetTrustedLocation { ssid = "cafe", isTrusted = true });
             Assert.Equal("cafe", Assert.Single(Misc.GetSSIDTrustedData()).ssid);

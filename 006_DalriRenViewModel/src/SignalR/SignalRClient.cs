@@ -129,12 +129,12 @@ namespace DalriRen.ViewModel.SignalR
 
         public void AddSplitTunnelingApplications(string[] applicationNames)
         {
-            InvokeCommand(SignalRCommand.AddSplitTunnelingApplications, applicationNames);
+            InvokeCommand(SignalRCommand.AddSplitTunnelingApplications, (object)applicationNames);
         }
 
         public void RemoveSplitTunnelingApplications(string[] applicationNames)
         {
-            InvokeCommand(SignalRCommand.RemoveSplitTunnelingApplications, applicationNames);
+            InvokeCommand(SignalRCommand.RemoveSplitTunnelingApplications, (object)applicationNames);
         }
 
         public void DisableIKS()
