@@ -11,7 +11,7 @@ using System.Windows.Input;
 namespace DalriRen.ViewModel
 {
     /// <summary>
-    /// The general settings: protocol, theme, language and the connection switches that
+    /// The general settings: protocol, language and the connection switches that
     /// HomeViewModel reads when it dials.
     /// </summary>
     public class SettingViewModel : BaseViewModel, ISettingViewModel
@@ -41,14 +41,6 @@ namespace DalriRen.ViewModel
                 IoC.Get<IRecommendedListViewModel>().Initialize();
                 OnPropertyChanged();
             }
-        }
-
-        public IEnumerable<string> Themes { get; } = new[] { "Light", "Dark" };
-
-        public string SelectedTheme
-        {
-            get { return LocalMiscData.GetSelectedTheme() ?? "Light"; }
-            set { LocalMiscData.SetSelectedTheme(value); OnPropertyChanged(); }
         }
 
         /// <summary>
@@ -99,22 +91,10 @@ namespace DalriRen.ViewModel
             set { LocalMiscData.SetRedialOnDrop(value); OnPropertyChanged(); }
         }
 
-        public bool ConnectFallback
-        {
-            get { return LocalMiscData.GetConnectFallbackStatus(); }
-            set { LocalMiscData.SetConnectFallbackStatus(value); OnPropertyChanged(); }
-        }
-
         public bool MinimizeOnStartupLaunch
         {
             get { return LocalMiscData.GetIsMinimizeOnStartupLaunch(); }
             set { LocalMiscData.SetIsMinimizeOnStartupLaunch(value); OnPropertyChanged(); }
-        }
-
-        public bool ShowLatency
-        {
-            get { return LocalMiscData.GetMSTrueorFALSE(); }
-            set { LocalMiscData.SetMSTrueorFALSE(value); OnPropertyChanged(); }
         }
 
         #endregion

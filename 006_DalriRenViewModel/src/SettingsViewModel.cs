@@ -81,12 +81,6 @@ namespace DalriRen.ViewModel
             set { LocalMiscData.SetAutoDisconnectLocationMainEnable(value); OnPropertyChanged(); }
         }
 
-        public bool IsAutoLocationEnabled
-        {
-            get { return LocalMiscData.GetAutoLocationMainEnable(); }
-            set { LocalMiscData.SetAutoLocationMainEnable(value); OnPropertyChanged(); }
-        }
-
         /// <summary>
         /// The nearby networks, each with whether the user trusts it.
         /// </summary>
