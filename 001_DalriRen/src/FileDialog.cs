@@ -12,7 +12,6 @@ namespace DalriRen
             // Null or false both mean the dialog was cancelled.
             if (result.GetValueOrDefault() == true)
             {
-                // With multiselect, only the first chosen file is described.
                 return GetFileInfo(openFileDialog.FileName);
             }
             return null;

@@ -128,8 +128,9 @@ namespace DalriRen.ViewModel
             }
             else
             {
-                // The offline path leaves the loader shown; Retry reruns the whole method,
-                // including the connectivity check, without awaiting it.
+                // Retry reruns the whole method, including the connectivity check, without
+                // awaiting it.
+                ExecuteOnUIThread(HideLoader);
                 ShowDialog("Failed to connect!", "Sorry, we couldn't process your request. Please check your internet connection.", new KeyValuePair<string, ICommand>("Retry", new RelayCommand(() =>{ AuthenticateAndPopulateData(); })));
             }
         }
@@ -153,7 +154,7 @@ namespace DalriRen.ViewModel
                 return new RelayCommand(() =>
                 {
                     ShowLoader();
-                    // Not awaited; the method hides the loader itself on the online path.
+                    // Not awaited; the method hides the loader itself.
                     AuthenticateAndPopulateData();
                 });
             }

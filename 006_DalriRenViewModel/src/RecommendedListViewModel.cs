@@ -331,12 +331,14 @@ namespace DalriRen.ViewModel
             if (favlist != null)
             {
                 // Duplicates are detected by ServerName together with Name. If the server is
-                // already present, nothing is saved and the other view model is not notified.
+                // already present, nothing is saved and neither the other view model nor the provider
+                // is told.
                 if (!favlist.Any(x => x.ServerName == server.ServerName && x.Name == server.Name))
                 {
                     favlist?.Add(server);
                     UpdateFavoritesInSettings();
                     IoC.Get<IFavoriteServersViewModel>().AddToFavorites(server);
+                    ServersFetcher.ToggleFavorite(server.Id);
 
                 }
             }
@@ -353,6 +355,7 @@ namespace DalriRen.ViewModel
                 favs?.Remove(entry);
                 UpdateFavoritesInSettings();
                 IoC.Get<IFavoriteServersViewModel>().RemoveFromFavorites(server);
+                ServersFetcher.ToggleFavorite(server.Id);
             }
         }
         public virtual ICommand MarkFavorite
@@ -372,9 +375,6 @@ namespace DalriRen.ViewModel
                     {
                         current.RemoveFromFavorites(server);
                     }
-                    // The fetcher toggle runs in both branches, even when the add or remove above
-                    // found nothing to change.
-                    ServersFetcher.ToggleFavorite(server.Id);
                 });
             }
         }

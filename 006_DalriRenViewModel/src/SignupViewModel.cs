@@ -116,16 +116,15 @@ namespace DalriRen.ViewModel
             ExecuteOnUIThread(() =>
             {
                 HideLoader();
-                // A null response throws here before the null-conditional on the message is
-                // reached.
-                if (response.Status == true)
+                // A null response (no answer from the API) falls to the failure dialog.
+                if (response?.Status == true)
                 {
                     ShowLoader();
                     // Not awaited; that method hides the loader itself when it finishes.
                     AuthenticateAndPopulateData();
 
                 }
-                else if (response.Status == false)
+                else
                 {
                     ShowDialog("Signup Failed!", response?.Message ?? "Sorry, we couldn't process your request. Please try again later or contact our support if the issue persists.");
 

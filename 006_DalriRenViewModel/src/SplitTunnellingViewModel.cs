@@ -76,7 +76,7 @@ namespace DalriRen.ViewModel
                 {
                     var fileInfo = IoC.Get<IFileDialog>()?.Launch(
                         "DalriRen",
-                        true, "Executable Files|*.exe", Environment.GetFolderPath(
+                        false, "Executable Files|*.exe", Environment.GetFolderPath(
                             Environment.SpecialFolder.ProgramFiles));
                     
                     if (fileInfo != null)

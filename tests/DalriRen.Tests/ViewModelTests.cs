@@ -1,4 +1,5 @@
 using DalriRen.Common.Helpers;
+using DalriRen.Common.Interfaces.IDataFetcher;
 using DalriRen.Common.Interfaces.IFileInfo;
 using DalriRen.Common.Interfaces.ILocalData;
 using DalriRen.Common.Interfaces.IViewModels;
@@ -41,6 +42,34 @@ namespace DalriRen.Tests
             Assert.Equal(TestEnvironment.Email, IoC.Get<ILocalUserData>().GetUserInfo().Email);
             Assert.IsType<HomeViewModel>(Main.CurrentChild);
             Assert.True(((FakeView)login.View).PasswordCleared);
+        }
+
+        [Fact]
+        public async Task OfflineSignInAndSignUpHideTheLoaderAndSayWhy()
+        {
+            var closed = "http://127.0.0.1:" + TestEnvironment.FreePort();
+            var login = (LoginViewModel)IoC.Get<ILoginViewModel>();
+            var signup = (SignUpViewModel)IoC.Get<ISignUpViewModel>();
+            signup.Email = "offline@example.com";
+            signup.Password = "offline-password";
+            try
+            {
+                Environment.SetEnvironmentVariable("DALRIREN_CHECK_URL", closed);
+                login.ShowLoader();
+                await login.AuthenticateAndPopulateData();
+                Assert.False(Main.IsLoaderVisible);
+
+                Environment.SetEnvironmentVariable("DALRIREN_API_URL", closed);
+                signup.ShowLoader();
+                await signup.SignupMethod();
+                Assert.False(Main.IsLoaderVisible);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DALRIREN_CHECK_URL", TestEnvironment.Api.Root + "/");
+                Environment.SetEnvironmentVariable("DALRIREN_API_URL", TestEnvironment.Api.ApiUrl);
+            }
+            Assert.Equal(new[] { "Failed to connect!", "Signup Failed!" }, FakeView.Dialogs.Select(x => x.Split(':')[0]));
         }
 
         [Fact]
@@ -100,10 +129,17 @@ namespace DalriRen.Tests
             Assert.Contains(Misc.GetFavorites(), x => x.ServerName == server.ServerName);
             Assert.Contains(favorites.ServerList, x => x.ServerName == server.ServerName);
 
+            // A stale tick on a stored favourite changes nothing, here or at the provider.
+            recommended.MarkFavorite.Execute(server);
+
             server.IsFavourited = false;
             recommended.MarkFavorite.Execute(server);
             Assert.DoesNotContain(Misc.GetFavorites(), x => x.ServerName == server.ServerName);
             Assert.DoesNotContain(favorites.ServerList, x => x.ServerName == server.ServerName);
+
+            await Task.Delay(1000);
+            await IoC.Get<IServersFetcher>().GetAllServers();
+            Assert.DoesNotContain(Misc.GetFavorites(), x => x.ServerName == server.ServerName);
         }
 
         [Fact]

@@ -12,12 +12,13 @@ using static System.Collections.Specialized.BitVector32;
 namespace DalriRen.CustomControls
 {
     /// <summary>
-    /// TextBox that reapplies Filter to the default view of ItemsSource on every text change.
+    /// TextBox that reapplies Filter to the default view of ItemsSource on every text or ItemsSource
+    /// change.
     /// </summary>
     public class SearchBox : TextBox
     {
 
-        public static readonly DependencyProperty ItemsSourceProperty= DependencyProperty.RegisterAttached("ItemsSource", typeof(IEnumerable), typeof(SearchBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty ItemsSourceProperty= DependencyProperty.RegisterAttached("ItemsSource", typeof(IEnumerable), typeof(SearchBox), new PropertyMetadata(null, (d, e) => (d as SearchBox)?.ApplyFilter()));
 
         public IEnumerable ItemsSource
         {
@@ -45,8 +46,12 @@ namespace DalriRen.CustomControls
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
-            // Nothing runs until both are set; text typed before that is not applied when they are
-            // set later.
+            ApplyFilter();
+        }
+
+        private void ApplyFilter()
+        {
+            // Nothing runs until both are set; a new ItemsSource is filtered by the current text.
             if (Filter != null && ItemsSource != null)
             {
                 // The default view is shared by every control bound to the same source without its
