@@ -229,8 +229,8 @@ namespace VPN.OpenVpn
             // and error checks.
             if (status.Contains("PASSWORD:Need 'Auth' username/password") && !IsAuthProvided)
             {
-                TelnetClient.WriteLine("username \"Auth\" " + Credentials.Username + "\n" +
-                                            "password \"Auth\" " + Credentials.Password);
+                TelnetClient.WriteLine("username \"Auth\" " + Quote(Credentials.Username) + "\n" +
+                                            "password \"Auth\" " + Quote(Credentials.Password));
                 IsAuthProvided = true;
             }
             else if (status.Contains("CONNECTED") || status.Contains("Initialization Sequence Completed"))
@@ -261,18 +261,28 @@ namespace VPN.OpenVpn
         }
 
         /// <summary>
-        /// Polls every 500 ms until a chunk arrives. Read failures also come back as null, so they
-        /// are retried without limit.
+        /// Polls every 500 ms until a chunk arrives. Once the tunnel process has ended no chunk can
+        /// come, so that is given as a fatal status.
         /// </summary>
         private async Task<string> GetStatusAsync()
         {
             var status = await TelnetClient.GetStatusAsync();
             if (status == null)
             {
+                if (!HelperMethods.IsProcessRunning(OpenVpnProcessName))
+                    return "FATAL: the tunnel process has ended";
                 await Task.Delay(500);
                 return await GetStatusAsync();
             }
             return status;
+        }
+
+        /// <summary>
+        /// Quotes a value for the control port, escaping backslashes and double quotes.
+        /// </summary>
+        private static string Quote(string value)
+        {
+            return "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
         protected override void PerformConnectedActions()

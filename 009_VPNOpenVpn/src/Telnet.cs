@@ -66,10 +66,11 @@ namespace VPN.OpenVpn
             int counter = 1;
             while (telnet == null)
             {
+                TcpClient tcp = null;
                 try
                 {
                     var ip = new IPEndPoint(IPAddress.Parse("127.0.0.1"), telnetPort);
-                    var tcp = new TcpClient();
+                    tcp = new TcpClient();
 
                     tcp.Connect(ip);
                     tcp.ReceiveBufferSize = BufferSize;
@@ -77,6 +78,7 @@ namespace VPN.OpenVpn
                 }
                 catch
                 {
+                    tcp?.Close();
                     if (counter > 5)
                         throw new OpenVpnException("Unable to open desired port");
                     counter++;

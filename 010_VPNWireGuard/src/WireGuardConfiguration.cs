@@ -24,6 +24,7 @@ namespace VPN.WireGuard
         private const string PARAM_uninstalltunnelservice = "/uninstalltunnelservice";
         #endregion
         private int? AdapterIndex { get; set; }
+        private bool IsConnected { get; set; }
 
         #region Connection
         private void PrepareWireguardConfig()
@@ -132,6 +133,8 @@ namespace VPN.WireGuard
         {
             UnRegisterNetworkChange();
             UninstallTunnelService();
+            // The config holds the private key, so a cancelled dial must not leave it behind.
+            File.Delete(Properties.WireGuardConfigFilePath);
 
             // Waits one second after uninstalling the service before removing the split-tunneling
             // route, and does not block the caller; the disconnected event is raised before this
@@ -161,8 +164,8 @@ namespace VPN.WireGuard
 
         #region Private Methods
         /// <summary>
-        /// Any address change on any adapter lands here, so a connect can be reported more than
-        /// once while registered.
+        /// Any address change on any adapter lands here; only a change of the tunnel adapter's
+        /// state, up or down, is reported.
         /// </summary>
         private void NetworkChange_NetworkAddressChanged(object sender, EventArgs e)
         {
@@ -175,6 +178,9 @@ namespace VPN.WireGuard
                 // match the name prefix and only the first is used.
                 if (newInterface != null && newInterface.Any())
                 {
+                    if (IsConnected)
+                        return;
+                    IsConnected = true;
                     // AdapterIndex stays null if the adapter has no IPv4 properties; the route and
                     // metric commands then run with an empty interface index.
                     AdapterIndex = newInterface.FirstOrDefault().GetIPProperties()?.GetIPv4Properties()?.Index;
@@ -183,9 +189,10 @@ namespace VPN.WireGuard
                     PerformConnectedActions();
                     Listner.OnConnected(new ConnectedEventArgs(Properties));
                 }
-                else
+                else if (IsConnected)
                 {
                     //Abrupt disconnection
+                    IsConnected = false;
                     IsConnectionDropped = true;
                     Listner.OnDisconnected(new DisconnectedEventArgs(Properties, false, IsIKSEnabled));
                     PerformDisconnectedActions();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using VPN;
 using VPN.Common.EventArgs;
 using VPN.Common.Models;
@@ -37,11 +38,11 @@ namespace DalriRen.Tests
         [Fact]
         public void OpenVpnSignsInConnectsAndDisconnectsWithArgumentsFromTheProperties()
         {
-            var exe = TestEnvironment.FakeOpenVpn("secret");
+            var exe = TestEnvironment.FakeOpenVpn("se cret\"\\");
             var events = new EventRecorder();
             var manager = new VpnManager(events, "DalriRen");
 
-            manager.ConnectVpn(OpenVpnProperties(exe, true), new Credentials { Username = "demo@example.com", Password = "secret" });
+            manager.ConnectVpn(OpenVpnProperties(exe, true), new Credentials { Username = "demo@example.com", Password = "se cret\"\\" });
             events.Wait<ConnectedEventArgs>("OnConnected");
             manager.DisconnectVpn();
             GC.SuppressFinalize(manager);
@@ -69,6 +70,19 @@ namespace DalriRen.Tests
             Assert.Equal(new[] { "OnConnecting", "OnDialError" }, events.Names);
         }
 
+        [Fact]
+        public void OpenVpnThatEndsWhileDialingEndsInADialError()
+        {
+            var events = new EventRecorder();
+            var manager = new VpnManager(events);
+
+            manager.ConnectVpn(OpenVpnProperties(TestEnvironment.FakeOpenVpn(null), false), new Credentials { Username = "demo@example.com", Password = "secret" });
+
+            Assert.Contains("FATAL", events.Wait<ErrorEventArgs>("OnDialError").Message);
+            GC.SuppressFinalize(manager);
+            Assert.Equal(new[] { "OnConnecting", "OnDialError" }, events.Names);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -77,8 +91,9 @@ namespace DalriRen.Tests
             var conf = Path.Combine(TestEnvironment.Folder, Guid.NewGuid().ToString("N"), "DalriRenWireGuard.conf");
             Directory.CreateDirectory(Path.GetDirectoryName(conf));
             var events = new EventRecorder();
+            var manager = new VpnManager(events, "DalriRen");
 
-            new VpnManager(events, "DalriRen").ConnectVpn(new VpnProperties
+            manager.ConnectVpn(new VpnProperties
             {
                 HostAddress = "127.0.0.11",
                 Protocol = "WG",
@@ -98,7 +113,14 @@ namespace DalriRen.Tests
             Assert.Contains("PublicKey = server-key", text);
             Assert.Contains("Endpoint = 127.0.0.11:51820", text);
             Assert.Equal(split, text.Contains("Table = off"));
-            Assert.Equal(new[] { "OnConnecting" }, events.Names);
+
+            // An address change of another adapter while dialing is no drop; a cancel takes the
+            // configuration and its private key off the disk.
+            var config = typeof(VpnManager).GetProperty("ActiveVpnConfig", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            config.GetType().GetMethod("NetworkChange_NetworkAddressChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(config, new object[] { null, EventArgs.Empty });
+            manager.CancelVpnConnection();
+            Assert.False(File.Exists(conf));
+            Assert.Equal(new[] { "OnConnecting", "OnCancelled" }, events.Names);
         }
 
         [Fact]
