@@ -289,7 +289,7 @@ namespace DalriRen.BLL
                 }
                 else
                 {
-                    if (userData.Data.ServerData != null)
+                    if (userData.Data?.ServerData != null)
                     {
                         foreach (var g in userData.Data.ServerData)
                         {
@@ -405,6 +405,7 @@ namespace DalriRen.BLL
                 var productName = rk?.GetValue("ProductName")?.ToString();
                 var displayversion = rk?.GetValue("DisplayVersion")?.ToString();
                 var currentBuild = rk?.GetValue("CurrentBuild")?.ToString();
+                rk?.Close();
 
                 if (productName == null)
                 { return "Unidentified"; }

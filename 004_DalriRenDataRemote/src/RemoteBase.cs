@@ -110,6 +110,7 @@ namespace DalriRen.Data.Remote
                 var productName = key?.GetValue("ProductName")?.ToString();
                 var displayVersion = key?.GetValue("DisplayVersion")?.ToString();
                 var buildNumber = key?.GetValue("CurrentBuild")?.ToString();
+                key?.Close();
 
                 // If registry keys are null, return early
                 if (productName == null)
@@ -141,21 +142,25 @@ namespace DalriRen.Data.Remote
         /// </summary>
         protected async Task<T> GetJsonAsync<T>(string url, string token, Dictionary<string, object> headers = null, int timeoutInSeconds = 300)
         {
-            var client = GetClient(token, headers, timeoutInSeconds);
-            var response = await client.GetAsync(url);
-            var responseString = await response?.Content?.ReadAsStringAsync();
-            var responseObject = responseString.FromJson<T>();
-       
-            return responseObject;
+            using (var client = GetClient(token, headers, timeoutInSeconds))
+            {
+                var response = await client.GetAsync(url);
+                var responseString = await response?.Content?.ReadAsStringAsync();
+                var responseObject = responseString.FromJson<T>();
+
+                return responseObject;
+            }
         }
 
         protected async Task<T> GetJsonAsync<T>(string url)
         {
-            var client = new HttpClient();
-            var response = await client.GetAsync(url);
-            var responseString = await response?.Content?.ReadAsStringAsync();
-            var responseObject = responseString.FromJson<T>();
-            return responseObject;
+            using (var client = new HttpClient())
+            {
+                var response = await client.GetAsync(url);
+                var responseString = await response?.Content?.ReadAsStringAsync();
+                var responseObject = responseString.FromJson<T>();
+                return responseObject;
+            }
         }
         private HttpClient GetClient(string token, Dictionary<string, object> headers = null, int timeoutInSeconds = 300)
         {

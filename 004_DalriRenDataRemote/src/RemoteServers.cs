@@ -266,15 +266,16 @@ namespace DalriRen.Data.Remote
         {
             try
             {
-                var unsafeClient = new FlurlClient(new HttpClient(new HttpClientHandler()));
+                using (var unsafeClient = new FlurlClient(new HttpClient(new HttpClientHandler())))
+                {
+                    string url = BaseUrl + "/subjects";
+                    Console.WriteLine($"Calling URL: {url}");
 
-                string url = BaseUrl + "/subjects";
-                Console.WriteLine($"Calling URL: {url}");
-
-                return await unsafeClient.Request(url)
-                                         .WithOAuthBearerToken(token)
-                                         .WithHeaders(GetCommonHeaders())
-                                         .GetJsonAsync<SubjectResponseRoot>();
+                    return await unsafeClient.Request(url)
+                                             .WithOAuthBearerToken(token)
+                                             .WithHeaders(GetCommonHeaders())
+                                             .GetJsonAsync<SubjectResponseRoot>();
+                }
             }
             catch (FlurlHttpException ex)
             {
@@ -295,26 +296,28 @@ namespace DalriRen.Data.Remote
         {
             try
             {
-                var unsafeClient = GetUnsafeFlurlClient();
-
-                // API endpoint
-                string url = BaseUrl + "/user-feedback";
-                Console.WriteLine($"Calling URL: {url}");
-
-                // Request body
-                var body = new
+                using (var unsafeClient = GetUnsafeFlurlClient())
                 {
-                    subject_id = id,
-                    feedback = suggestiontext
-                };
-                // Reads the token from local storage rather than taking it as an argument like the
-                // other calls.
-                var token = IoC.Get<ILocalUserData>().GetToken();
-                return await unsafeClient.Request(url)
-                                         .WithOAuthBearerToken(token)
-                                         .WithHeaders(GetCommonHeaders())
-                                         .PostJsonAsync(body)
-                                         .ReceiveJson<FeedbackResponse>();
+
+                    // API endpoint
+                    string url = BaseUrl + "/user-feedback";
+                    Console.WriteLine($"Calling URL: {url}");
+
+                    // Request body
+                    var body = new
+                    {
+                        subject_id = id,
+                        feedback = suggestiontext
+                    };
+                    // Reads the token from local storage rather than taking it as an argument like the
+                    // other calls.
+                    var token = IoC.Get<ILocalUserData>().GetToken();
+                    return await unsafeClient.Request(url)
+                                             .WithOAuthBearerToken(token)
+                                             .WithHeaders(GetCommonHeaders())
+                                             .PostJsonAsync(body)
+                                             .ReceiveJson<FeedbackResponse>();
+                }
             }
             catch (FlurlHttpException ex)
             {

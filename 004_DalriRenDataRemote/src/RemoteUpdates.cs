@@ -49,7 +49,7 @@ namespace DalriRen.Data.Remote
                 var body = new
                 {
                     type = dnsList,
-                    protocol = "",
+                    protocol = protocol,
                     type_desc = typeDesc,
                     server = string.IsNullOrEmpty(m) ? (object)new { } : Newtonsoft.Json.JsonConvert.DeserializeObject<object>(m)
                 };

@@ -3,7 +3,7 @@
 // that sign-in service: an HttpListener on 127.0.0.1 that answers the routes part 004 calls, in the
 // JSON shapes the models read. Answers are computed from the request and from data.json (users,
 // server groups, products, subjects): a wrong password gets the "Invalid Credentials" reply, a
-// missing or unknown bearer token gets 401, sign-ups and favourites are kept in memory.
+// missing field its "required" reply, a missing or unknown bearer token gets 401, sign-ups and favourites are kept in memory.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -133,6 +133,8 @@ namespace ProviderApi
                 case "POST /v2/feedback":
                     return (200, new { status = true, message = $"Rated {request["Rating"]} for server {request["ServerId"]}" });
                 case "POST /v2/servers/alert":
+                    if (string.IsNullOrEmpty(Value(request, "protocol")))
+                        return (422, new { status = false, message = "The protocol field is required." });
                     return (200, new { status = true, message = "Alert received for " + request["type"] });
                 default:
                     return (404, new { status = false, message = "Not found: " + route });
@@ -141,6 +143,8 @@ namespace ProviderApi
 
         private (int, object) Authenticate(string email, string password)
         {
+            if (string.IsNullOrEmpty(password))
+                return (200, new { status = false, message = "The password field is required." });
             var user = users.FirstOrDefault(x => string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase) && x.Password == password);
             if (user == null)
                 return (200, new { status = false, message = "Invalid Credentials" });

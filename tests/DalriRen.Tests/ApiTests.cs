@@ -1,6 +1,7 @@
 using DalriRen.Common.Helpers;
 using DalriRen.Common.Interfaces.IDataFetcher;
 using DalriRen.Common.Interfaces.ILocalData;
+using DalriRen.Common.Interfaces.IRemoteData;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -49,6 +50,13 @@ namespace DalriRen.Tests
             Assert.Equal("Invalid Credentials", response.Message);
             Assert.Null(User.GetUserInfo());
             Assert.Null(User.GetToken());
+
+            // Any other refusal carries no data: it signs the user out with the reply's message.
+            await TestEnvironment.SignIn();
+            response = await Fetcher.AuthenticateAndGetAllSevers(TestEnvironment.Email, "");
+            Assert.Equal("The password field is required.", response.Message);
+            Assert.Null(User.GetToken());
+            Assert.Empty(User.GetPassword());
         }
 
         [Fact]
@@ -91,6 +99,7 @@ namespace DalriRen.Tests
             Assert.Equal("127.0.0.1", location.IP);
             Assert.Equal("2.0.0", update.Version);
             Assert.EndsWith("DalriRen-2.0.0.exe", update.Url);
+            Assert.Empty(await IoC.Get<IRemoteUpdates>().SendAlertToServer(User.GetToken(), "us1.node.net", "Unreachable", "UDP", null));
         }
 
         [Fact]
