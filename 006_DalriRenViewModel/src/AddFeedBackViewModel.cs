@@ -157,6 +157,7 @@ namespace DalriRen.ViewModel
             {
                 ShowDialog("Failed", myOffer?.Message ?? "Something went wrong. Please try again later.");
             }
+            HideLoader();
         }
 
         public virtual ICommand SelectProduct
@@ -198,7 +199,7 @@ namespace DalriRen.ViewModel
                     }
                     catch (Exception)
                     {
-
+                        ShowDialog("Failed", "Something went wrong. Please try again later.");
                     }
                     finally
                     {

@@ -100,10 +100,12 @@ public class DBController
 
     static void InsertAppVersion(string version)
     {
-        var conn = GetConnection();
-        var cmd = new SqliteCommand("INSERT INTO application_configuration (version) VALUES (@version)", conn);
-        cmd.Parameters.AddWithValue("@version", version);
-        cmd.ExecuteNonQuery();
+        using (var conn = GetConnection())
+        using (var cmd = new SqliteCommand("INSERT INTO application_configuration (version) VALUES (@version)", conn))
+        {
+            cmd.Parameters.AddWithValue("@version", version);
+            cmd.ExecuteNonQuery();
+        }
     }
 
     static SqliteConnection GetConnection()
@@ -117,8 +119,8 @@ public class DBController
 
     static void CreateTables()
     {   
-        var conn = GetConnection();
-        var cmd = new SqliteCommand
+        using (var conn = GetConnection())
+        using (var cmd = new SqliteCommand
         {
             Connection = conn,
             CommandText = @"
@@ -215,9 +217,10 @@ public class DBController
 
 
             "
-        };
-
-        cmd.ExecuteNonQuery();
+        })
+        {
+            cmd.ExecuteNonQuery();
+        }
     }
 
 
@@ -231,14 +234,16 @@ public class DBController
 
         string sql = $"INSERT INTO {tablename} ({cols}) VALUES ({values})";
 
-        var conn = GetConnection();
-        var cmd = new SqliteCommand(sql, conn);
-        foreach (var kv in data)
+        using (var conn = GetConnection())
+        using (var cmd = new SqliteCommand(sql, conn))
         {
-            // A null value is stored as SQL NULL; AddWithValue does not accept a plain null.
-            cmd.Parameters.AddWithValue("@" + kv.Key, kv.Value ?? DBNull.Value);
+            foreach (var kv in data)
+            {
+                // A null value is stored as SQL NULL; AddWithValue does not accept a plain null.
+                cmd.Parameters.AddWithValue("@" + kv.Key, kv.Value ?? DBNull.Value);
+            }
+            cmd.ExecuteNonQuery();
         }
-        cmd.ExecuteNonQuery();
     }
 
     public static void DeleteFromTable(string table, string where = "")
@@ -246,9 +251,11 @@ public class DBController
         // The where text is inserted verbatim, and an empty or whitespace value deletes every row
         // in the table.
         string sql = $"DELETE FROM {table} {(string.IsNullOrWhiteSpace(where) ? "" : "WHERE " + where)}";
-        var conn = GetConnection();
-        var cmd = new SqliteCommand(sql, conn);
-        cmd.ExecuteNonQuery();
+        using (var conn = GetConnection())
+        using (var cmd = new SqliteCommand(sql, conn))
+        {
+            cmd.ExecuteNonQuery();
+        }
     }
 
     public static void UpdateServer(int id, Dictionary<string, object> updates, string tablename)
@@ -256,16 +263,18 @@ public class DBController
         string setClause = string.Join(", ", updates.Keys.Select(k => $"{k}=@{k}"));
         string sql = $"UPDATE {tablename} SET {setClause} WHERE id = @id";
 
-        var conn = GetConnection();
-        var cmd = new SqliteCommand(sql, conn);
-        foreach (var kv in updates)
+        using (var conn = GetConnection())
+        using (var cmd = new SqliteCommand(sql, conn))
         {
-            cmd.Parameters.AddWithValue("@" + kv.Key, kv.Value ?? DBNull.Value);
+            foreach (var kv in updates)
+            {
+                cmd.Parameters.AddWithValue("@" + kv.Key, kv.Value ?? DBNull.Value);
+            }
+            // The id parameter is added after the update values, so a key named "id" in updates
+            // would also produce a second "@id" parameter.
+            cmd.Parameters.AddWithValue("@id", id);
+            cmd.ExecuteNonQuery();
         }
-        // The id parameter is added after the update values, so a key named "id" in updates would
-        // also produce a second "@id" parameter.
-        cmd.Parameters.AddWithValue("@id", id);
-        cmd.ExecuteNonQuery();
     }
 }
 }

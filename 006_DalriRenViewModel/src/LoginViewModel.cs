@@ -112,13 +112,12 @@ namespace DalriRen.ViewModel
 
                     if (LocalUserData.GetUserInfo() != null)
                     {
+                        // Copied before ClearPassword empties Password.
+                        Constants.Email = Email;
+                        Constants.Password = Password;
                         ClearPassword();
                         ChangeMainChild<IHomeViewModel>();
                         LocalMiscData.SetEnableAdBlock(true);
-                        // Copied before ClearPassword takes effect would matter: ClearPassword
-                        // runs first, so Password here is already empty.
-                        Constants.Email = Email;
-                        Constants.Password = Password;
                         return;
                     }
 

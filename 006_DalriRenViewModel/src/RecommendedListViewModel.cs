@@ -99,7 +99,7 @@ namespace DalriRen.ViewModel
         /// pick the smart server by distance from the fetched location. The last step runs whatever
         /// setActual is.
         /// </summary>
-        private async void SetLocation(bool setActual = false)
+        private async void SetLocation(bool setActual = false, int retries = 3)
         {
             var loc = await IoC.Get<ILocationFetcher>().FetchLocation();
             var location = loc;
@@ -110,11 +110,12 @@ namespace DalriRen.ViewModel
                     if (setActual)
                     {
                         // When setActual is true, a location without a country starts a fresh
-                        // fetch instead of being stored, so ActualLocation only ever receives a
-                        // location with a country.
+                        // fetch, at most three more times, instead of being stored, so
+                        // ActualLocation only ever receives a location with a country.
                         if (string.IsNullOrEmpty(location?.Country))
                         {
-                            SetLocation(setActual);
+                            if (retries > 0)
+                                SetLocation(setActual, retries - 1);
                             return;
                         }
 

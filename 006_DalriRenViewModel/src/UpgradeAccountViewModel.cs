@@ -109,6 +109,7 @@ namespace DalriRen.ViewModel
             {
                 ShowDialog("Failed", myOffer?.Message ?? "Something went wrong. Please try again later.");
             }
+            HideLoader();
         }
 
         public virtual ICommand SelectProduct
@@ -150,7 +151,7 @@ namespace DalriRen.ViewModel
                     }
                     catch (Exception)
                     {
-
+                        ShowDialog("Failed", "Something went wrong. Please try again later.");
                     }
                     finally
                     {

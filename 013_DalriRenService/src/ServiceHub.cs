@@ -1,4 +1,3 @@
-using DalriRen.Common.Helpers;
 using Microsoft.AspNet.SignalR;
 using System;
 using VPN.Common.Models;
@@ -6,8 +5,8 @@ using VPN.Common.Models;
 namespace DalriRen.Service
 {
     /// <summary>
-    /// The hub that SignalRClient calls. Only a caller that sends the app's AuthToken header gets
-    /// through to the VPN manager.
+    /// The hub that SignalRClient calls. Only a caller that sends the service's AuthToken header,
+    /// read from Constants.ServiceTokenFilePath, gets through to the VPN manager.
     /// </summary>
     public class ServiceHub : Hub
     {
@@ -31,7 +30,7 @@ namespace DalriRen.Service
 
         private void Authorize()
         {
-            if (!string.Equals(Context?.Headers?["AuthToken"], typeof(Constants).GUID.ToString(), StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(Context?.Headers?["AuthToken"], VpnService.AuthToken, StringComparison.Ordinal))
                 throw new UnauthorizedAccessException("Invalid AuthToken");
         }
     }

@@ -21,6 +21,11 @@ namespace DalriRen.Service
 
         internal static VpnManager VpnManager { get; private set; }
 
+        /// <summary>
+        /// The token a client must send to ServiceHub, new for each run of the service.
+        /// </summary>
+        public static string AuthToken { get; } = Guid.NewGuid().ToString("N");
+
         private IDisposable Host { get; set; }
 
         public VpnService()
@@ -34,6 +39,7 @@ namespace DalriRen.Service
             var port = GetFreePort();
             Host = WebApp.Start($"http://localhost:{port}", app => app.MapSignalR());
             Directory.CreateDirectory(Path.GetDirectoryName(Constants.ServicePortFilePath));
+            File.WriteAllText(Constants.ServiceTokenFilePath, AuthToken);
             File.WriteAllText(Constants.ServicePortFilePath, port.ToString());
         }
 
@@ -42,6 +48,7 @@ namespace DalriRen.Service
             VpnManager.DisconnectVpn();
             Host?.Dispose();
             File.Delete(Constants.ServicePortFilePath);
+            File.Delete(Constants.ServiceTokenFilePath);
         }
 
         protected override void OnCustomCommand(int command)

@@ -4,8 +4,12 @@ using DalriRen.Common.Interfaces.ILocalData;
 using DalriRen.Common.Interfaces.IViewModels;
 using DalriRen.Common.Models;
 using DalriRen.ViewModel;
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using VPN.Common.EventArgs;
 using Xunit;
@@ -71,6 +75,39 @@ namespace DalriRen.Tests
             Assert.Equal(berlin.ServerName, Assert.Single(IoC.Get<IFavoriteServersViewModel>().ServerList).ServerName);
             TestEnvironment.WaitFor(() => recommended.SmartServerList?.Count > 0);
             Assert.Equal("Germany", Assert.Single(recommended.SmartServerList).Country);
+        }
+
+        [Fact]
+        public async Task ALocationWithoutACountryIsFetchedAgainAFewTimesOnly()
+        {
+            await TestEnvironment.SignIn();
+            var requests = 0;
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + TestEnvironment.FreePort() + "/");
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                var body = Encoding.UTF8.GetBytes("{\"status\":\"fail\",\"message\":\"private range\"}");
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    Interlocked.Increment(ref requests);
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+            try
+            {
+                Environment.SetEnvironmentVariable("DALRIREN_LOCATION_URL", listener.Prefixes.First());
+                ((RecommendedListViewModel)IoC.Get<IRecommendedListViewModel>()).Initialize();
+                await Task.Delay(2000);
+                Assert.InRange(requests, 4, 8);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DALRIREN_LOCATION_URL", TestEnvironment.Api.LocationUrl);
+                listener.Close();
+            }
         }
 
         [Fact]

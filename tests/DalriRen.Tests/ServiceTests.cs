@@ -31,11 +31,14 @@ namespace DalriRen.Tests
                 var properties = VpnTests.OpenVpnProperties(TestEnvironment.FakeOpenVpn("secret"), false);
                 var credentials = new Credentials { Username = "demo@example.com", Password = "secret" };
 
-                var refused = new ServiceHub { Context = new HubCallerContext(new Request("not-the-token"), "1") };
-                Assert.Throws<UnauthorizedAccessException>(() => refused.ConnectVpn(properties, credentials));
+                foreach (var token in new[] { "not-the-token", typeof(Constants).GUID.ToString() })
+                {
+                    var refused = new ServiceHub { Context = new HubCallerContext(new Request(token), "1") };
+                    Assert.Throws<UnauthorizedAccessException>(() => refused.ConnectVpn(properties, credentials));
+                }
                 Assert.Empty(sent);
 
-                new ServiceHub { Context = new HubCallerContext(new Request(typeof(Constants).GUID.ToString()), "2") }.ConnectVpn(properties, credentials);
+                new ServiceHub { Context = new HubCallerContext(new Request(VpnService.AuthToken), "2") }.ConnectVpn(properties, credentials);
                 TestEnvironment.WaitFor(() => sent.Any(x => x.Method == "ServiceHub.OnConnected"));
                 service.Command(ServiceCommand.DisconnectVpn);
 

@@ -42,6 +42,7 @@ namespace DalriRen.Tests
             Assert.Equal(TestEnvironment.Email, IoC.Get<ILocalUserData>().GetUserInfo().Email);
             Assert.IsType<HomeViewModel>(Main.CurrentChild);
             Assert.True(((FakeView)login.View).PasswordCleared);
+            Assert.Equal(TestEnvironment.Password, Constants.Password);
         }
 
         [Fact]
@@ -165,6 +166,7 @@ namespace DalriRen.Tests
 
             var upgrade = (UpgradeAccountViewModel)IoC.Get<IUpgradeAccountViewModel>();
             TestEnvironment.WaitFor(() => upgrade.Features != null);
+            TestEnvironment.WaitFor(() => !Main.IsLoaderVisible);
 
             Assert.Equal(new[] { true, false }, upgrade.Products.Select(x => x.IsSelected));
             Assert.Equal(new[] { "All servers", "10 devices" }, upgrade.Features.Select(x => x.title));

@@ -47,8 +47,14 @@ namespace DalriRen.ViewModel.SignalR
             {
 
                 string url = $"http://localhost:{port}" + "";
+                if (Connection != null)
+                {
+                    // The closed connection is let go of, and its Closed starts no other reconnect.
+                    Connection.Closed -= Connection_Closed;
+                    Connection.Dispose();
+                }
                 Connection = new HubConnection(url);
-                Connection.Headers.Add("AuthToken", typeof(Constants).GUID.ToString());
+                Connection.Headers.Add("AuthToken", File.ReadAllText(Constants.ServiceTokenFilePath));
                 Connection.Closed += Connection_Closed;
                 HubProxy = Connection.CreateHubProxy("ServiceHub");
                 Connection.StateChanged += Connection_StateChanged;
@@ -62,7 +68,10 @@ namespace DalriRen.ViewModel.SignalR
                     await Connection.Start(transport: new WebSocketTransport());
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Logger.Log(ex);
+            }
         }
 
         private void Connection_StateChanged(StateChange stateChange)
@@ -107,9 +116,22 @@ namespace DalriRen.ViewModel.SignalR
             catch { }
         }
 
-        private void Connection_Closed()
+        /// <summary>
+        /// A failed start closes the connection too, so each reconnect waits a moment; while the
+        /// service is stopped its port file is missing, and that is reported and tried again.
+        /// </summary>
+        private async void Connection_Closed()
         {
-            ConnectSignalR();
+            await Task.Delay(3000);
+            try
+            {
+                await ConnectSignalR();
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ex);
+                Connection_Closed();
+            }
         }
 
         public void ConnectVpn(VpnProperties vpnProperties, Credentials credentials)
@@ -148,15 +170,25 @@ namespace DalriRen.ViewModel.SignalR
             {
                 await HubProxy.Invoke(command.ToString(), parameters);
             }
-            catch
+            catch (Exception ex)
             {
+                // Refused by the hub while connected: calling again would only repeat it.
+                if (IsInitialized)
+                {
+                    Logger.Log(ex);
+                    return;
+                }
+                // Waits for the connection to come back; after 3 seconds the kill switch is lifted
+                // once.
                 var then = DateTime.Now;
+                var isIKSDisabled = false;
                 while(!IsInitialized)
                 {
                     await Task.Delay(1000);
-                    if((DateTime.Now -then).TotalSeconds > 3)
+                    if(!isIKSDisabled && (DateTime.Now -then).TotalSeconds > 3)
                     {
                         ProcessHelper.SendCommandToService(Constants.ServiceName, ServiceCommand.DisableIKS);
+                        isIKSDisabled = true;
                     }
                 }
                 InvokeCommand(command, parameters);

@@ -1,15 +1,12 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
 
 namespace DalriRen.Common.Helpers
 {
     /// <summary>
-    /// Values shared by the app and the VPN service. The fixed Guid is the token the app sends to
-    /// the service's hub, so both sides compute the same typeof(Constants).GUID.
+    /// Values shared by the app and the VPN service.
     /// </summary>
-    [Guid("5D1C6A2E-8F43-4B7A-9C21-3E6F0B9D7A14")]
     public static class Constants
     {
         #region Session
@@ -34,6 +31,11 @@ namespace DalriRen.Common.Helpers
         /// The service writes the port of its hub here; the app reads it to connect.
         /// </summary>
         public static string ServicePortFilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DalriRen", "service.port");
+
+        /// <summary>
+        /// The service writes the token of its hub, new at each start, here; the app sends it.
+        /// </summary>
+        public static string ServiceTokenFilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DalriRen", "service.token");
 
         #endregion
 
