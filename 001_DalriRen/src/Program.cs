@@ -71,14 +71,16 @@ namespace DalriRen
                             application.ShutdownMode = ShutdownMode.OnMainWindowClose;
                             application.Run();
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            Logger.Log(ex);
                         }
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.Log(ex);
             }
         }
     }

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Text;
 using System.Windows;
 using Exceptionless;
@@ -68,6 +70,11 @@ namespace DalriRen.Configuration
                 if (File.Exists(cliDataFile))
                 {
                     File.WriteAllText(cliDataFile, cliScriptText);
+                    // Only the signed-in user may read the stored credentials.
+                    var security = new FileSecurity();
+                    security.SetAccessRuleProtection(true, false);
+                    security.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));
+                    File.SetAccessControl(cliDataFile, security);
                 }
             }
             catch (IOException ex)
@@ -201,6 +208,8 @@ namespace DalriRen.Configuration
                         process.OutputDataReceived += (s, d) => standardOut.AppendLine(d.Data);
                         process.BeginOutputReadLine();
                         exited = process.WaitForExit(maxMilliseconds);
+                        // The untimed wait returns once the output handlers have had the last lines.
+                        if (exited) process.WaitForExit();
                     }
                 }
 

@@ -10,11 +10,7 @@ namespace DalriRen.CustomControls
         public VpnStateUI VpnStateUI
         {
             get { return (VpnStateUI)GetValue(VpnStateUIProperty); }
-            set { SetValue(VpnStateUIProperty, value);
-                // IsConnecting is true only for Connecting and is cleared by every other state; it
-                // is updated only when this setter runs.
-                IsConnecting = value == VpnStateUI.Connecting;
-            }
+            set { SetValue(VpnStateUIProperty, value); }
         }
         public bool IsConnecting
         {
@@ -24,11 +20,13 @@ namespace DalriRen.CustomControls
 
 
         /// <summary>
-        /// Defaults of Disconnected and false agree with the rule above.
+        /// IsConnecting is true only for Connecting and is cleared by every other state; the
+        /// callback runs however the value is set, bindings and styles included. Defaults of
+        /// Disconnected and false agree with it.
         /// </summary>
         public static readonly DependencyProperty VpnStateUIProperty =
             DependencyProperty.Register(nameof(VpnStateUI), typeof(VpnStateUI), typeof(ConnectButton),
-            new PropertyMetadata(VpnStateUI.Disconnected));
+            new PropertyMetadata(VpnStateUI.Disconnected, (d, e) => ((ConnectButton)d).IsConnecting = (VpnStateUI)e.NewValue == VpnStateUI.Connecting));
 
         public static readonly DependencyProperty IsConnectingProperty =
          DependencyProperty.Register(nameof(IsConnecting), typeof(bool), typeof(ConnectButton),

@@ -5,6 +5,8 @@ using System;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -185,6 +187,11 @@ namespace DalriRen.Screens
 
                 string[] lines = { Email, Password };
                 System.IO.File.WriteAllLines(Settings.openvpnaccPath, lines);
+                // Only the signed-in user may read the stored credentials.
+                var security = new FileSecurity();
+                security.SetAccessRuleProtection(true, false);
+                security.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));
+                System.IO.File.SetAccessControl(Settings.openvpnaccPath, security);
 
                 Settings.setEmail(Email);
                 Settings.setPassword(Password);
@@ -207,6 +214,7 @@ namespace DalriRen.Screens
             catch (Exception ex)
             {
                 OSTools.LogErrBugSnag($"DalriRen\\Screens\\LoginPage.xaml.cs", "I-7", "btnLogin_Click", ex.Message, ex);
+                notify(ex.Message);
             }
 
         }
@@ -303,12 +311,15 @@ namespace DalriRen.Screens
 
         private void txtBoxPassword_PasswordChanged(object sender, RoutedEventArgs e)
         {
-            txtBoxPasswordVisible.Text = txtBoxPassword.Password;
+            // Each box is written only when it differs, so a mirrored change is not written back.
+            if (txtBoxPasswordVisible.Text != txtBoxPassword.Password)
+                txtBoxPasswordVisible.Text = txtBoxPassword.Password;
         }
 
         private void txtBoxPasswordVisible_TextChanged(object sender, TextChangedEventArgs e)
         {
-            txtBoxPassword.Password = txtBoxPasswordVisible.Text;
+            if (txtBoxPassword.Password != txtBoxPasswordVisible.Text)
+                txtBoxPassword.Password = txtBoxPasswordVisible.Text;
 
 
         }

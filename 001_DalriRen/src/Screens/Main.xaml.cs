@@ -966,6 +966,7 @@ namespace DalriRen.Screens
                 }
                 catch (Exception ex1)
                 {
+                    vADMIN.wqLG.WriteLog("M:LoadSavedURLs ERR: " + ex1.Message);
                 }
             }
 
@@ -1716,7 +1717,7 @@ namespace DalriRen.Screens
                 if (TmpChk == true)
                 {
                     Settings.IntentionalDisconnect = true;
-                    disconnect();
+                    await disconnect();
                 }
                 
                 Settings.connecting = true;
@@ -1768,10 +1769,11 @@ namespace DalriRen.Screens
 
         private void btnFastestServer_Click(object sender, RoutedEventArgs e)
         {
-            // First throws when no fastest server matches the selected protocol.
-            var selectserver = Settings.getFastestServers().Where(u => u.protocol == Settings.SelectedProtocol).First();
             try
             {
+                // First throws when no fastest server matches the selected protocol; the catch
+                // below logs it.
+                var selectserver = Settings.getFastestServers().Where(u => u.protocol == Settings.SelectedProtocol).First();
                 Settings.setFastestServer(selectserver);
 
                 string serverFlag = selectserver.flag.Replace("flag", "flag");

@@ -10,7 +10,7 @@ namespace DalriRen.Screens
     /// </summary>
     public partial class toast : Window
     {
-        static DispatcherTimer timer;
+        DispatcherTimer timer;
 
         public toast(string Message)
         {
@@ -26,11 +26,13 @@ namespace DalriRen.Screens
 
         private void Timer_Tick(object sender, EventArgs e)
         {
+            timer.Stop();
             this.Close();
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
+            timer.Stop();
             this.Close();
         }
 

@@ -11,6 +11,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -49,10 +50,10 @@ namespace DalriRen.Utils
                 var setup = Registry.LocalMachine.OpenSubKey(
                     "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
 
-                setup.DeleteValue("DalriRen", true);
-                setup.Close();
+                setup?.DeleteValue("DalriRen", false);
+                setup?.Close();
             }
-            catch (IOException i)
+            catch (Exception i) when (i is IOException || i is SecurityException || i is UnauthorizedAccessException)
             {
                 i.ToExceptionless().Submit();
             }
@@ -67,7 +68,7 @@ namespace DalriRen.Utils
                 Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true)
                     ?.SetValue("DalriRen", "\"" + path + "\"");
             }
-            catch (IOException i)
+            catch (Exception i) when (i is IOException || i is SecurityException || i is UnauthorizedAccessException)
             {
                 i.ToExceptionless().Submit();
             }
@@ -96,8 +97,12 @@ namespace DalriRen.Utils
                     var subKeyNames = registy.GetSubKeyNames();
                     foreach (var subKey in subKeyNames)
                     {
-                        var result = registy.OpenSubKey(subKey).GetValue("KEY_NAME").ToString();
-                        MessageBox.Show(result);
+                        using (var key = registy.OpenSubKey(subKey))
+                        {
+                            var result = key?.GetValue("KEY_NAME")?.ToString();
+                            if (result != null)
+                                MessageBox.Show(result);
+                        }
                     }
                 }
             }
@@ -162,10 +167,10 @@ namespace DalriRen.Utils
                         process.OutputDataReceived += (s, ev) => standardOut.AppendLine(ev.Data);
 
                         process.BeginOutputReadLine();
-                        while (!exited)
-                        {
-                            exited = process.WaitForExit(maxMilliseconds);
-                        }
+                        // The error stream is drained too, so a full pipe cannot stall the child.
+                        process.BeginErrorReadLine();
+                        exited = process.WaitForExit(maxMilliseconds);
+                        if (exited) process.WaitForExit();
                     }
                    
                 }
@@ -183,6 +188,7 @@ namespace DalriRen.Utils
 
         public void BackgroundToolTip(bool showbaloon, string message, ToolTipIcon icon)
         {
+            GlobalModels.ObjNotification.Icon?.Dispose();
             GlobalModels.ObjNotification.Icon = new Icon(GlobalVariables.RootPath + "Assets/favicon.ico");
             GlobalModels.ObjNotification.Visible = true;
             GlobalModels.ObjNotification.Text = "DalriRen";
@@ -378,7 +384,7 @@ namespace DalriRen.Utils
                     var data = new NameValueCollection {
                         {"token", token},
 };
-                    return client.PostData("https://www.DalriRen.example/webservices/api/logout", data);
+                    return client.PostData("https://www.DalriRen.example/webservices/api/login", data);
                 }
             }
             catch (WebException w)
@@ -446,7 +452,8 @@ namespace DalriRen.Utils
 
         public void ConvertJsonToList(string json)
         {
-            var error = string.Empty;
+            // A reply without an error field counts as no error.
+            var error = "0";
             var message = string.Empty;
 
             try
@@ -727,7 +734,7 @@ namespace DalriRen.Utils
         public void EnableKillSwitch()
         {
             const string firewallCommand =
-                "netsh advfirewall firewall add rule name = \"Block All Traffic\" dir =in action = allow port " +
+                "netsh advfirewall firewall add rule name = \"Block All Traffic\" dir =in action = block port " +
                 " enable = yes remoteip = 5, 46, 48-1722, 1724-65535,LocalSubnet profile = public";
             Interaction.Shell("cmd.exe /c" + firewallCommand, AppWinStyle.Hide, false, -1);
         }
@@ -781,7 +788,7 @@ namespace DalriRen.Utils
         {
             var parameters = Registry.LocalMachine.OpenSubKey(
                 "SYSTEM\\CurrentControlSet\\services\\TCPIP6\\Parameters", true);
-            parameters?.SetValue("DisabledComponents", "ffffffff");
+            parameters?.SetValue("DisabledComponents", unchecked((int)0xffffffff), RegistryValueKind.DWord);
         }
 
         public void DisableIpv6onPhysical()

@@ -12,6 +12,8 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Security;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -626,9 +628,10 @@ namespace DalriRen.View
             {
                 if (server != null)
                 {
-                    _isfav = !_isfav;
                     var listPptp = _lstservers.FirstOrDefault(d => d.Id == server.Id);
                     if (listPptp == null) return;
+                    // The server's own state decides the new one.
+                    _isfav = listPptp.IsFavorite;
                     if (_isfav)
                     {
                         listPptp.FavoriteImage = RootPath + @"Assets\Location\notfavourite.png";
@@ -1229,13 +1232,12 @@ namespace DalriRen.View
         {
             try
             {
-                if (StaticModels.ObjRegister.Count <= 0)
-                {
-                    HelperMethods.GetCurrentLocation();
-                    var currentIp = StaticModels.LocationInfo[0]?.IpAddress;
+                // Each attempt sends its own request, so the reply shown is this attempt's.
+                StaticModels.ObjRegister.Clear();
+                HelperMethods.GetCurrentLocation();
+                var currentIp = StaticModels.LocationInfo[0]?.IpAddress;
 
-                    HelperMethods.PostRegister(TxtFullName.Text, TxtEmail.Text, currentIp);
-                }
+                HelperMethods.PostRegister(TxtFullName.Text, TxtEmail.Text, currentIp);
 
                 if (StaticModels.ObjRegister?[0].Error > 0)
                 {
@@ -1624,7 +1626,7 @@ namespace DalriRen.View
                             var connectionL2Tp = RasEntry.CreateVpnEntry(EntryName,
                                 DefaultServer.Dns,
                                 RasVpnStrategy.L2TPOnly, RasDevice.GetDevices()
-                                    .FirstOrDefault(item => item.Name == "(L2TP)")
+                                    .FirstOrDefault(item => item.Name == "WAN Miniport (L2TP)")
                             );
                             connectionL2Tp.Options.UsePreSharedKey = true;
                             PhoneBook.Entries.Add(connectionL2Tp);
@@ -1998,8 +2000,7 @@ namespace DalriRen.View
                 }
                 else
                 {
-                    var thread = new Thread(GetServers);
-                    thread.Start();
+                    GetServers();
                     Settings.Default.IsLogin = true;
                     Settings.Default.Save();
                     HelperMethods.GetCurrentLocation();
@@ -2066,6 +2067,11 @@ namespace DalriRen.View
                 }
 
                 File.WriteAllText(RootPath + @"data\acc.tmp", strPass);
+                // Only the signed-in user may read the stored credentials.
+                var security = new FileSecurity();
+                security.SetAccessRuleProtection(true, false);
+                security.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));
+                File.SetAccessControl(RootPath + @"data\acc.tmp", security);
             }
             catch (IOException ex)
             {
@@ -2277,6 +2283,7 @@ namespace DalriRen.View
                     .First(c => c.Type == JTokenType.Array && c.Path.Contains("servers"))
                     .Children<JObject>();
 
+                _lstservers.Clear();
                 _lstservers.AddRange(jResult.Select(result => new Servers
                 {
                     Id = Convert.ToInt32(result["id"].ToString().Trim()),
@@ -2287,8 +2294,8 @@ namespace DalriRen.View
                     Name = result["name"].ToString().Trim(),
                     Dns = result["dns"].ToString().Trim(),
                     Iso = result["iso"].ToString().Trim(),
-                    Latitude = Convert.ToDouble(result["lt"].ToString().Trim()),
-                    Longitude = Convert.ToDouble(result["lg"].ToString().Trim()),
+                    Latitude = Convert.ToDouble(result["lt"].ToString().Trim(), CultureInfo.InvariantCulture),
+                    Longitude = Convert.ToDouble(result["lg"].ToString().Trim(), CultureInfo.InvariantCulture),
                     Ip = result["ip"].ToString().Trim(),
                     Port = result["port"].ToString().Trim(),
                     Protocol = GetProtocol(result["protocol"].ToString().Trim()),
@@ -2359,40 +2366,48 @@ namespace DalriRen.View
         {
             ItemFavourite.Visibility = Visibility.Visible;
 
-            string data;
-            using (var httpClient = new HttpClient())
+            try
             {
-                var serversUri = new Uri(Settings.Default.Url + @"favourites");
-                data = httpClient.GetData(serversUri, true);
+                string data;
+                using (var httpClient = new HttpClient())
+                {
+                    var serversUri = new Uri(Settings.Default.Url + @"favourites");
+                    data = httpClient.GetData(serversUri, true);
+                }
+
+                var jResult = AllChildren(JObject.Parse(data))
+                    .First(c => c.Type == JTokenType.Array && c.Path.Contains("servers"))
+                    .Children<JObject>();
+
+                _lstFavouriteservers.Clear();
+                _lstFavouriteservers.AddRange(jResult.Select(result => new Servers
+                {
+                    Id = Convert.ToInt32(result["id"].ToString().Trim()),
+                    Continent = result["continent"].ToString().Trim(),
+                    Country = result["country"].ToString().Trim(),
+                    State = result["state"].ToString().Trim(),
+                    City = result["city"].ToString().Trim(),
+                    Name = result["name"].ToString().Trim(),
+                    Dns = result["dns"].ToString().Trim(),
+                    Iso = result["iso"].ToString().Trim(),
+                    Latitude = Convert.ToDouble(result["lt"].ToString().Trim(), CultureInfo.InvariantCulture),
+                    Longitude = Convert.ToDouble(result["lg"].ToString().Trim(), CultureInfo.InvariantCulture),
+                    Ip = result["ip"].ToString().Trim(),
+                    Port = result["port"].ToString().Trim(),
+                    Protocol = GetProtocol(result["protocol"].ToString().Trim()),
+                    Ipsec = result["ipsec"].ToString().Trim(),
+                    RemoteId = result["remote_id"].ToString().Trim(),
+                    TrialImage = string.Empty,
+                    FavoriteImage = CheckIsFavorite(result["is_favourited"].ToString().Trim()),
+                    Active = Convert.ToBoolean(result["active"].ToString().Trim()),
+                    Flag = result["flag"].ToString().Trim(),
+                    IsFavorite = Convert.ToBoolean(result["is_favourited"].ToString().Trim())
+                }));
             }
-
-            var jResult = AllChildren(JObject.Parse(data))
-                .First(c => c.Type == JTokenType.Array && c.Path.Contains("servers"))
-                .Children<JObject>();
-
-            _lstFavouriteservers.AddRange(jResult.Select(result => new Servers
+            catch (Exception ex)
             {
-                Id = Convert.ToInt32(result["id"].ToString().Trim()),
-                Continent = result["continent"].ToString().Trim(),
-                Country = result["country"].ToString().Trim(),
-                State = result["state"].ToString().Trim(),
-                City = result["city"].ToString().Trim(),
-                Name = result["name"].ToString().Trim(),
-                Dns = result["dns"].ToString().Trim(),
-                Iso = result["iso"].ToString().Trim(),
-                Latitude = Convert.ToDouble(result["lt"].ToString().Trim()),
-                Longitude = Convert.ToDouble(result["lg"].ToString().Trim()),
-                Ip = result["ip"].ToString().Trim(),
-                Port = result["port"].ToString().Trim(),
-                Protocol = GetProtocol(result["protocol"].ToString().Trim()),
-                Ipsec = result["ipsec"].ToString().Trim(),
-                RemoteId = result["remote_id"].ToString().Trim(),
-                TrialImage = string.Empty,
-                FavoriteImage = CheckIsFavorite(result["is_favourited"].ToString().Trim()),
-                Active = Convert.ToBoolean(result["active"].ToString().Trim()),
-                Flag = result["flag"].ToString().Trim(),
-                IsFavorite = Convert.ToBoolean(result["is_favourited"].ToString().Trim())
-            }));
+                ex.ToExceptionless().Submit();
+            }
         }
 
         /// <summary>
@@ -2413,13 +2428,14 @@ namespace DalriRen.View
                          .First(c => c.Type == JTokenType.Array && c.Path.Contains("packages"))
                          .Children<JObject>();
 
+                    StaticModels.LstPackages.Clear();
                     StaticModels.LstPackages.AddRange(jResult.Select(
                         result => new Packages
                         {
                             PackageId = result["packageId"].ToString().Trim(),
                             Title = result["title"].ToString().Trim(),
                             ShortName = result["shortName"].ToString().Trim(),
-                            Price = Convert.ToDouble(result["price"].ToString().Trim()),
+                            Price = Convert.ToDouble(result["price"].ToString().Trim(), CultureInfo.InvariantCulture),
                             BillingCycle = result["billingCycle"].ToString().Trim(),
                             Identifier = result["identifier"].ToString().Trim()
                         }

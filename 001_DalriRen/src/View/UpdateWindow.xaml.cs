@@ -70,8 +70,15 @@ namespace DalriRen.View
 
         private void Wb_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            (sender as WebClient)?.Dispose();
             try
             {
+                // A failed or cancelled download installs nothing.
+                if (e.Error != null || e.Cancelled)
+                {
+                    LblStatus.Text = "Update download failed.";
+                    return;
+                }
                 PrgUpdating.Value = 100.00;
                 LblStatus.Text = "Successfully Downloaded Update.";
                 UpdateBuild();

@@ -34,8 +34,8 @@ namespace DalriRen.Views
         private Storyboard _loaderAnimation;
         private Storyboard loaderStoryboard;
         /// <summary>
-        /// Nothing awaits this async void handler, so errors stop here; finally always hides the
-        /// loader.
+        /// Nothing awaits this async void handler, so errors stop here and are shown; finally
+        /// always hides the loader.
         /// </summary>
         private async void AddFeedBack_Loaded(object sender, RoutedEventArgs e)
         {
@@ -69,6 +69,7 @@ namespace DalriRen.Views
             catch (Exception ex)
             {
                 StopLoaderAnimation();
+                (DataContext as DalriRen.ViewModel.AddFeedBackViewModel)?.ShowDialogRecents("Error", "Something went wrong, please try again later.", new KeyValuePair<string, System.Windows.Input.ICommand>("OK", null));
             }
             finally
             {
@@ -209,7 +210,7 @@ namespace DalriRen.Views
             }
             catch (Exception ex)
             {
-
+                (DataContext as DalriRen.ViewModel.AddFeedBackViewModel)?.ShowDialogRecents("Error", "Something went wrong, please try again later.", new KeyValuePair<string, System.Windows.Input.ICommand>("OK", null));
             }
             finally
             {

@@ -36,6 +36,10 @@ namespace DalriRen.Views
         {
             // Only contexts that raise PropertyChanged are followed; any other data context leaves
             // the feedback hint unconnected.
+            if (e.OldValue is INotifyPropertyChanged oldContext)
+            {
+                oldContext.PropertyChanged -= Vm_PropertyChanged;
+            }
             if (e.NewValue is INotifyPropertyChanged newContext)
             {
                 newContext.PropertyChanged += Vm_PropertyChanged;
@@ -115,14 +119,13 @@ namespace DalriRen.Views
             var viewModel = IoC.Get<IMainViewModel>();
             var addFeedBackViewModel = new AddFeedBackViewModel(View, viewModel);
 
-            var newWindow = new DalriRen.Views.AddFeedBack
-            {
-                DataContext = addFeedBackViewModel,
-                Owner = Application.Current.MainWindow,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                ShowInTaskbar = false
-            };
-            newWindow.Show();
+            // The window shown is the view model's own view, so what the view model does to its
+            // view reaches this window.
+            View.DataContext = addFeedBackViewModel;
+            View.Owner = Application.Current.MainWindow;
+            View.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            View.ShowInTaskbar = false;
+            View.Show();
             return true;
         }
     }

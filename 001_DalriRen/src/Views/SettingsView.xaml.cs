@@ -19,8 +19,8 @@ namespace DalriRen.Views
         }
 
         /// <summary>
-        /// Complement of MainView: with auto-network off, the two-second Wi-Fi reload starts only
-        /// once this view is constructed, and each new instance starts its own timer.
+        /// Complement of MainView: with auto-network off, the two-second Wi-Fi reload runs while
+        /// this view is shown, from its construction on.
         /// </summary>
         private async void DelayedLoad()
         {
@@ -35,6 +35,8 @@ namespace DalriRen.Views
                     IoC.Get<Common.Interfaces.IViewModels.ISettingsViewModel>().LoadWifiNetworks();
                 };
                 timer.Start();
+                Unloaded += (s, e) => timer.Stop();
+                Loaded += (s, e) => timer.Start();
             }
         }
     }

@@ -18,9 +18,18 @@ namespace DalriRen.Screens.Pages
         }
 
         /// <summary>
-        /// The returned task is not awaited, so the click handler returns before the check
-        /// finishes.
+        /// A failed check is shown to the user.
         /// </summary>
-        private void UpDateBtn_Click(object sender, RoutedEventArgs e) => checkUpdtes();
+        private async void UpDateBtn_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                await checkUpdtes();
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show("Unable to check for updates: " + ex.Message);
+            }
+        }
     }
 }

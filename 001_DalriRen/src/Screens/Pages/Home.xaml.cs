@@ -217,8 +217,9 @@ namespace DalriRen.Screens.Pages
                     SplitTunnelingStatus = DalriRenLibrary.App.Settings.GetSplitTunnelingON();
                     DalriRenLibrary.App.Settings.client.SplitTunnelingStatus_SET(SplitTunnelingStatus);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    vADMIN.wqLG.WriteLog("H: SplitTunnelingStatus_SET ERR: " + ex.Message);
                 }
             }
             vADMIN.wqLG.WriteLog("H:Loaded");
@@ -686,12 +687,12 @@ namespace DalriRen.Screens.Pages
             // still awaited below.
             if (img.Source.ToString()== "pack://application:,,,/Assets/new-unfavourite.png")
             {
-                img.Source = new BitmapImage(new Uri("/Assets/new-favourite.png", UriKind.Relative));
+                img.Source = new BitmapImage(new Uri("pack://application:,,,/Assets/new-favourite.png"));
                 Childitems.Where(u => u.id == server.id).ToList().ForEach(s => s.is_favourited = true);
             }
             else if (img.Source.ToString() == "pack://application:,,,/Assets/new-favourite.png")
             {
-                img.Source = new BitmapImage(new Uri("/Assets/new-unfavourite.png", UriKind.Relative));
+                img.Source = new BitmapImage(new Uri("pack://application:,,,/Assets/new-unfavourite.png"));
                 Childitems.Where(u => u.id == server.id).ToList().ForEach(s => s.is_favourited = false);
             }
             

@@ -155,16 +155,18 @@ namespace DalriRen.Screens.Pages
         {
             try
             {
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-                Assembly curAssembly = Assembly.GetExecutingAssembly();
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+                {
+                    Assembly curAssembly = Assembly.GetExecutingAssembly();
 
-                if (isChecked)
-                {
-                    key.SetValue(curAssembly.GetName().Name, "\"" + AppDomain.CurrentDomain.BaseDirectory + "Launch.exe\"");
-                }
-                else
-                {
-                    key.DeleteValue(curAssembly.GetName().Name);
+                    if (isChecked)
+                    {
+                        key.SetValue(curAssembly.GetName().Name, "\"" + AppDomain.CurrentDomain.BaseDirectory + "Launch.exe\"");
+                    }
+                    else
+                    {
+                        key.DeleteValue(curAssembly.GetName().Name);
+                    }
                 }
             }
             catch

@@ -200,10 +200,12 @@ namespace DalriRen.Screens.Pages
         {
             try
             {
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                if (rk.GetValue("DalriRen") == null)
-                    return false;
-                return true;
+                using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                {
+                    if (rk.GetValue("DalriRen") == null)
+                        return false;
+                    return true;
+                }
             }
             catch (Exception E)
             {
@@ -284,8 +286,8 @@ namespace DalriRen.Screens.Pages
                 }
 
             // This is a substring test, e.g. "OpenVPN-UDP" contains the stored "UDP", so choosing
-            // the current protocol again does nothing.
-            if (!radioButton.Contains(Settings.defaultProtocol))
+            // the current protocol again does nothing; "WireGuard" is stored as "WG".
+            if (!radioButton.Contains(Settings.defaultProtocol) && !(radioButton == "WireGuard" && Settings.defaultProtocol == "WG"))
             {
                 setProtocol(radioButton);
                 // Runs after setProtocol, so the server list and text are rebuilt for the new
@@ -502,6 +504,7 @@ namespace DalriRen.Screens.Pages
             this.SetByPassSize(0);
             SplitTunnelingONStatus = false;
             Settings.SetSplitTunnelingON(SplitTunnelingONStatus);
+            Settings.client.SplitTunnelingStatus_SET(SplitTunnelingONStatus);
         }
 
         private void btnSupport_Click(object sender, RoutedEventArgs e)
@@ -573,6 +576,7 @@ namespace DalriRen.Screens.Pages
             URLItem.wqURL = URL ?? "";
 
             URLItem.myEvent += EditDelete;
+            LIST_URL[URLItem.Name] = URLItem;
         }
 
         private void AddNewURL(string URL, string urlName, bool OldRes, bool ViceVersa)
@@ -675,7 +679,7 @@ namespace DalriRen.Screens.Pages
                         return;
                     }
 
-                    if (IsDuplicateURL(p.tbURL.Text))
+                    if (p.tbURL.Text != oldURL && IsDuplicateURL(p.tbURL.Text))
                     {
                         MessageBox.Show("URL Already Exist: " + p.tbURL.Text, "DalriRen");
                         vADMIN.wqLG.WriteLog(" Invalid URL to Add: " + URL);
@@ -749,8 +753,9 @@ namespace DalriRen.Screens.Pages
             i = 0;
             foreach (string KEY in KEYS)
             {
-                URLItem = ((UserControls.ucURLBox)LIST_URL[KEY]);
-                if (URLItem.wqURL == URL)
+                // A local, so the item being edited in URLItem stays the one written to.
+                var item = (UserControls.ucURLBox)LIST_URL[KEY];
+                if (item.wqURL == URL)
                 {
                     return true;
                 }

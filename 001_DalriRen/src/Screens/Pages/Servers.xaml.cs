@@ -121,6 +121,8 @@ namespace DalriRen.Screens.Pages
             {
 
             }
+            // The bubbled row click has passed by now, so the next one may prompt again.
+            favClicked = false;
         }
 
         private async void Page_Loaded(object sender, RoutedEventArgs e)
