@@ -119,9 +119,8 @@ namespace DalriRen.Views
             var viewModel = IoC.Get<IMainViewModel>();
             var addFeedBackViewModel = new AddFeedBackViewModel(View, viewModel);
 
-            // The window shown is the view model's own view, so what the view model does to its
-            // view reaches this window.
-            View.DataContext = addFeedBackViewModel;
+            // The window shown is the view model's own view (the view model made itself its
+            // Context), so what the view model does to its view reaches this window.
             View.Owner = Application.Current.MainWindow;
             View.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             View.ShowInTaskbar = false;
