@@ -88,6 +88,7 @@ namespace VPN.OpenVpn
         private bool IsAuthProvided { get; set; }
         private bool IsConnected { get; set; }
         private bool IsErrorOccured { get; set; }
+        private bool IsStopRequested { get; set; }
         private string ErrorMessage { get; set; }
         #endregion
         #endregion
@@ -195,9 +196,12 @@ namespace VPN.OpenVpn
             if (TelnetClient == null) return;
 
             // OnCompleted runs after listening ends. Exactly one of error, connected or neither is
-            // reported, and the neither case also disconnects.
+            // reported, and the neither case also disconnects. A dial that was cancelled or
+            // disconnected has already been reported, so it reports nothing more.
             ListenTelnetClient().GetAwaiter().OnCompleted(() =>
             {
+                if (IsStopRequested)
+                    return;
                 if (IsErrorOccured)
                 {
                     Disconnect();
@@ -305,6 +309,7 @@ namespace VPN.OpenVpn
             // When the process is not running, nothing is done and no disconnect event is raised.
             if (!HelperMethods.IsProcessRunning(OpenVpnProcessName))
                 return;
+            IsStopRequested = true;
             Disconnect();
             Listner.OnDisconnected(new DisconnectedEventArgs(Properties, true, IsIKSEnabled));
         }
@@ -331,6 +336,7 @@ namespace VPN.OpenVpn
         /// </summary>
         public override void RequestCancel()
         {
+            IsStopRequested = true;
             Disconnect();
             Listner.OnCancelled(new DisconnectedEventArgs(Properties, true, false));
         }

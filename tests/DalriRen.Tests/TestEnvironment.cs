@@ -106,9 +106,10 @@ namespace DalriRen.Tests
         /// <summary>
         /// A copy of the fake openvpn in a folder of its own, executable, with the password it takes.
         /// </summary>
-        public static string FakeOpenVpn(string password)
+        public static string FakeOpenVpn(string password, bool silent = false)
         {
             Environment.SetEnvironmentVariable("FAKE_OPENVPN_PASSWORD", password);
+            Environment.SetEnvironmentVariable("FAKE_OPENVPN_SILENT", silent ? "1" : null);
             var folder = Directory.CreateDirectory(Path.Combine(Folder, Guid.NewGuid().ToString("N"))).FullName;
             var path = Path.Combine(folder, "openvpn");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fakes", "openvpn"), path);

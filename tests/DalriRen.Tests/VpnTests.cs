@@ -83,6 +83,21 @@ namespace DalriRen.Tests
             Assert.Equal(new[] { "OnConnecting", "OnDialError" }, events.Names);
         }
 
+        [Fact]
+        public void OpenVpnCancelledBeforeTheServerAnswersEndsInOnCancelledAlone()
+        {
+            var events = new EventRecorder();
+            var manager = new VpnManager(events);
+
+            manager.ConnectVpn(OpenVpnProperties(TestEnvironment.FakeOpenVpn("secret", true), false), new Credentials { Username = "demo@example.com", Password = "secret" });
+            System.Threading.Thread.Sleep(1000);
+            manager.CancelVpnConnection();
+            System.Threading.Thread.Sleep(2000);
+
+            GC.SuppressFinalize(manager);
+            Assert.Equal(new[] { "OnConnecting", "OnCancelled" }, events.Names);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
