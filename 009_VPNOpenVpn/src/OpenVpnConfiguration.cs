@@ -14,7 +14,7 @@ namespace VPN.OpenVpn
 
     /// <summary>
     /// Starts the tunnel program with options built from Properties, drives sign-in over its local
-    /// control port and turns the replies into dial, connect and disconnect callbacks on Listner.
+    /// control port and turns the replies into dial, connect and disconnect callbacks on Listener.
     /// </summary>
     internal class OpenVpnConfiguration : VpnConfiguration
     {
@@ -205,17 +205,17 @@ namespace VPN.OpenVpn
                 if (IsErrorOccured)
                 {
                     Disconnect();
-                    Listner.OnDialError(new ErrorEventArgs(Properties, ErrorMessage));
+                    Listener.OnDialError(new ErrorEventArgs(Properties, ErrorMessage));
                 }
                 else if (IsConnected)
                 {
                     PerformConnectedActions();
-                    Listner.OnConnected(new ConnectedEventArgs(Properties));
+                    Listener.OnConnected(new ConnectedEventArgs(Properties));
                 }
                 else
                 {
                     Disconnect();
-                    Listner.OnDialError(new ErrorEventArgs(Properties, "Unknown eror occurred"));
+                    Listener.OnDialError(new ErrorEventArgs(Properties, "Unknown eror occurred"));
                 }
             });
         }
@@ -311,7 +311,7 @@ namespace VPN.OpenVpn
                 return;
             IsStopRequested = true;
             Disconnect();
-            Listner.OnDisconnected(new DisconnectedEventArgs(Properties, true, IsIKSEnabled));
+            Listener.OnDisconnected(new DisconnectedEventArgs(Properties, true, IsIKSEnabled));
         }
 
         /// <summary>
@@ -338,12 +338,12 @@ namespace VPN.OpenVpn
         {
             IsStopRequested = true;
             Disconnect();
-            Listner.OnCancelled(new DisconnectedEventArgs(Properties, true, false));
+            Listener.OnCancelled(new DisconnectedEventArgs(Properties, true, false));
         }
 
         #endregion
 
-        #region Network Change Listner
+        #region Network Change Listener
 
         public override void RegisterNetworkChange()
         {
@@ -376,7 +376,7 @@ namespace VPN.OpenVpn
                 else
                 {
                     IsConnectionDropped = true;
-                    Listner.OnDisconnected(new DisconnectedEventArgs(Properties, false, IsIKSEnabled));
+                    Listener.OnDisconnected(new DisconnectedEventArgs(Properties, false, IsIKSEnabled));
                     PerformDisconnectedActions();
                 }
             }

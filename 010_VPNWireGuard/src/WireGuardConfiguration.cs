@@ -115,7 +115,7 @@ namespace VPN.WireGuard
             }
             Disconnect();
 
-            Listner.OnDisconnected(new DisconnectedEventArgs(Properties,true, IsIKSEnabled));
+            Listener.OnDisconnected(new DisconnectedEventArgs(Properties,true, IsIKSEnabled));
         }
 
         protected override void PerformDisconnectedActions()
@@ -148,7 +148,7 @@ namespace VPN.WireGuard
         public override void RequestCancel()
         {
             Disconnect();
-            Listner.OnCancelled(new DisconnectedEventArgs(Properties, true, false));
+            Listener.OnCancelled(new DisconnectedEventArgs(Properties, true, false));
         }
 
         public override void RegisterNetworkChange()
@@ -187,14 +187,14 @@ namespace VPN.WireGuard
 
                     UpdateConnectedIP(newInterface.FirstOrDefault());
                     PerformConnectedActions();
-                    Listner.OnConnected(new ConnectedEventArgs(Properties));
+                    Listener.OnConnected(new ConnectedEventArgs(Properties));
                 }
                 else if (IsConnected)
                 {
                     //Abrupt disconnection
                     IsConnected = false;
                     IsConnectionDropped = true;
-                    Listner.OnDisconnected(new DisconnectedEventArgs(Properties, false, IsIKSEnabled));
+                    Listener.OnDisconnected(new DisconnectedEventArgs(Properties, false, IsIKSEnabled));
                     PerformDisconnectedActions();
                 }
             }

@@ -9,7 +9,7 @@ namespace VPN.RAS
 
     /// <summary>
     /// Dials IKEv2, L2TP and PPTP with Windows' own tools: PowerShell's Add-VpnConnection creates
-    /// the phone-book entry, rasdial dials it and hangs it up. Outcomes reach Listner as for the
+    /// the phone-book entry, rasdial dials it and hangs it up. Outcomes reach Listener as for the
     /// other protocols.
     /// </summary>
     internal class RasConfiguration : VpnConfiguration
@@ -56,11 +56,11 @@ namespace VPN.RAS
                     IsConnected = true;
                     UpdateConnectedIP(GetAdapter());
                     PerformConnectedActions();
-                    Listner.OnConnected(new ConnectedEventArgs(Properties));
+                    Listener.OnConnected(new ConnectedEventArgs(Properties));
                 }
                 else
                 {
-                    Listner.OnDialError(new ErrorEventArgs(Properties, rasdial == null ? "Unable to start rasdial" : "Remote Access error " + rasdial.ExitCode));
+                    Listener.OnDialError(new ErrorEventArgs(Properties, rasdial == null ? "Unable to start rasdial" : "Remote Access error " + rasdial.ExitCode));
                 }
             });
         }
@@ -87,14 +87,14 @@ namespace VPN.RAS
         public override void RequestDisconnect()
         {
             Disconnect();
-            Listner.OnDisconnected(new DisconnectedEventArgs(Properties, true, IsIKSEnabled));
+            Listener.OnDisconnected(new DisconnectedEventArgs(Properties, true, IsIKSEnabled));
         }
 
         public override void RequestCancel()
         {
             IsCancelled = true;
             Disconnect();
-            Listner.OnCancelled(new DisconnectedEventArgs(Properties, true, false));
+            Listener.OnCancelled(new DisconnectedEventArgs(Properties, true, false));
         }
 
         private void Disconnect()
@@ -115,7 +115,7 @@ namespace VPN.RAS
 
         #endregion
 
-        #region Network Change Listner
+        #region Network Change Listener
 
         public override void RegisterNetworkChange()
         {
@@ -143,7 +143,7 @@ namespace VPN.RAS
             {
                 IsConnected = false;
                 IsConnectionDropped = true;
-                Listner.OnDisconnected(new DisconnectedEventArgs(Properties, false, IsIKSEnabled));
+                Listener.OnDisconnected(new DisconnectedEventArgs(Properties, false, IsIKSEnabled));
                 PerformDisconnectedActions();
             }
         }

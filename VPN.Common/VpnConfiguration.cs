@@ -31,7 +31,7 @@ namespace VPN.Common
         public VpnProperties Properties { get; set; }
         public Credentials Credentials { get; set; }
         public string AdapterName { get; set; }
-        protected IEventListener Listner { get; private set; }
+        protected IEventListener Listener { get; private set; }
         protected bool AllowSelectedAppsOnly => Properties?.IsSplitTunnelingEnabled == true;
         protected bool IsIKSEnabled => Properties?.IsIKSEnabled == true;
         protected bool IsConnectionDropped { get; set; }
@@ -80,7 +80,7 @@ namespace VPN.Common
 
         public void Subscribe(IEventListener listener)
         {
-            Listner = listener;
+            Listener = listener;
         }
 
         public abstract void Dial();
