@@ -6,7 +6,6 @@ using System.Net.NetworkInformation;
 using VPN.Common;
 using VPN.Common.EventArgs;
 using VPN.Common.Helpers;
-using System.Diagnostics.Eventing.Reader;
 using System.Threading.Tasks;
 
 namespace VPN.WireGuard
@@ -171,21 +170,21 @@ namespace VPN.WireGuard
         {
             if (NetworkInterface.GetIsNetworkAvailable())
             {
-                var newInterface = NetworkInterface.GetAllNetworkInterfaces()
+                var netInterfaces = NetworkInterface.GetAllNetworkInterfaces()
                                           .Where(x => x.NetworkInterfaceType != NetworkInterfaceType.Loopback && x.OperationalStatus == OperationalStatus.Up &&
                                           x.Name.StartsWith(WireGuardAdapterName));
                 // Where() never yields null, so only the Any() check decides; several adapters may
                 // match the name prefix and only the first is used.
-                if (newInterface != null && newInterface.Any())
+                if (netInterfaces != null && netInterfaces.Any())
                 {
                     if (IsConnected)
                         return;
                     IsConnected = true;
                     // AdapterIndex stays null if the adapter has no IPv4 properties; the route and
                     // metric commands then run with an empty interface index.
-                    AdapterIndex = newInterface.FirstOrDefault().GetIPProperties()?.GetIPv4Properties()?.Index;
+                    AdapterIndex = netInterfaces.FirstOrDefault().GetIPProperties()?.GetIPv4Properties()?.Index;
 
-                    UpdateConnectedIP(newInterface.FirstOrDefault());
+                    UpdateConnectedIP(netInterfaces.FirstOrDefault());
                     PerformConnectedActions();
                     Listener.OnConnected(new ConnectedEventArgs(Properties));
                 }
