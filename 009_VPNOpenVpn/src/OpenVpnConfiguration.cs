@@ -79,9 +79,10 @@ namespace VPN.OpenVpn
         private const int GATEWAY_PORT = 9999;
         private const string NET_GATEWAY = "net_gateway";
         private const string ROUTE_MASK = "255.255.255.255";
-        private const int _1 = 1;
-        private const int _10 = 10;
-        private const int _240 = 240;
+        private const int KEY_DIRECTION = 1;
+        private const int STATUS_INTERVAL = 1;
+        private const int KEEPALIVE_INTERVAL = 10;
+        private const int KEEPALIVE_TIMEOUT = 240;
         #endregion
 
         #region Private Properties
@@ -107,7 +108,7 @@ namespace VPN.OpenVpn
             StringBuilder strBldr = new StringBuilder();
             foreach (KeyValuePair<string, object> item in paramsMap)
             {
-                strBldr.Append(item.Key.ToString());
+                strBldr.Append(item.Key);
                 if (item.Value != null)
                 {
                     strBldr.Append(" ");
@@ -138,19 +139,19 @@ namespace VPN.OpenVpn
                     { PARAM_auth, AUTH_SHA256},
                     { PARAM_auth_user_pass, null},
                     { PARAM_tls_client, null},
-                    { PARAM_key_direction, _1},
+                    { PARAM_key_direction, KEY_DIRECTION},
                     { PARAM_tls_cipher, TLS_CIPHER},
                     { PARAM_ca, "\"" + Properties.CaFilePath + "\"" },
                     { PARAM_tls_auth, "\"" + Properties.TlsFilePath + "\"" },
                     { PARAM_cipher, CIPHER},
                     { PARAM_data_ciphers, CIPHER},
-                    { PARAM_keepalive, _10 + " " + _240},
+                    { PARAM_keepalive, KEEPALIVE_INTERVAL + " " + KEEPALIVE_TIMEOUT},
                     { PARAM_block_outside_dns, null},
                     { PARAM_persist_tun, null},
                     { PARAM_resolv_retry, INFINITE},
                     { PARAM_persist_key, null},
                     { PARAM_log, "\"" + Properties.LogFilePath + "\"" },
-                    { PARAM_status, "\"" + Properties.StatusFilePath + "\"" + " " + _1},
+                    { PARAM_status, "\"" + Properties.StatusFilePath + "\"" + " " + STATUS_INTERVAL},
                     { PARAM_pass, null},
                     { PARAM_auth_retry, NO_INTERACT},
                     { PARAM_management, LOCALHOST + " " + telnetPort},

@@ -51,8 +51,7 @@ namespace VPN.OpenVpn
         /// </summary>
         private static bool IsPortBusy(int port)
         {
-            IPGlobalProperties ipGprop = IPGlobalProperties.GetIPGlobalProperties();
-            var ipEndPoints = ipGprop.GetActiveTcpListeners();
+            var ipEndPoints = IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners();
             if (ipEndPoints == null || ipEndPoints.Length == 0)
                 return false;
             for (int i = 0; i < ipEndPoints.Length; i++)
