@@ -27,7 +27,7 @@ namespace DalriRen.Diagnostics
             try
             {
                 // Start runs on a pool thread; its exceptions surface at this await.
-                await Task.Factory.StartNew((Action)delegate
+                await Task.Factory.StartNew(delegate
                 {
                     AppCenter.Start(secret, typeof(Analytics), typeof(Crashes));
                     AppCenter.LogLevel = Microsoft.AppCenter.LogLevel.Verbose;
