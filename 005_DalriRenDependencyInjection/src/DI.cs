@@ -65,10 +65,10 @@ namespace DalriRen.DependencyInjection
             if (IsInitialized) return;
 
             //building service provider chain
-            var init = new ServiceCollection().AddViewModels().AddSignalRClient().AddBLLs().AddLocalDataProviders().AddRemoteDataProviders().AddDiagnostics().AddOtherMappings(mappings);
+            var services = new ServiceCollection().AddViewModels().AddSignalRClient().AddBLLs().AddLocalDataProviders().AddRemoteDataProviders().AddDiagnostics().AddOtherMappings(mappings);
             // The provider is built once and handed to IoC; registrations added to the collection
             // after this point would never be seen.
-            IoC.InitServices(init.BuildServiceProvider());
+            IoC.InitServices(services.BuildServiceProvider());
 
             IsInitialized = true;
         }
@@ -138,7 +138,7 @@ namespace DalriRen.DependencyInjection
             foreach (var mapping in mappings)
             {
                 var baseType = mapping.BaseType;
-                var impleType = mapping.Type;
+                var implementationType = mapping.Type;
                 // A DependencyLife value other than these three cases falls through the switch and
                 // that mapping is silently left out.
                 switch (mapping.DependencyLife)
@@ -147,12 +147,12 @@ namespace DalriRen.DependencyInjection
                         {
                             // A null BaseType means the mapping came from Map<Implementation>(),
                             // so the implementation is registered as its own service type.
-                            collection = (baseType != null) ? collection.AddSingleton(baseType, impleType) : collection.AddSingleton(impleType);
+                            collection = (baseType != null) ? collection.AddSingleton(baseType, implementationType) : collection.AddSingleton(implementationType);
                             break;
                         }
                     case DependencyLife.Transient:
                         {
-                            collection = (baseType != null) ? collection.AddTransient(baseType, impleType) : collection.AddTransient(impleType);
+                            collection = (baseType != null) ? collection.AddTransient(baseType, implementationType) : collection.AddTransient(implementationType);
                             break;
                         }
                     case DependencyLife.Scoped:
@@ -160,7 +160,7 @@ namespace DalriRen.DependencyInjection
                             // Scoped services resolved from the root provider built in Initialize
                             // live as long as that provider, which is the same as a singleton
                             // unless a scope is created.
-                            collection = (baseType != null) ? collection.AddScoped(baseType, impleType) : collection.AddScoped(impleType);
+                            collection = (baseType != null) ? collection.AddScoped(baseType, implementationType) : collection.AddScoped(implementationType);
                             break;
                         }
                 }
