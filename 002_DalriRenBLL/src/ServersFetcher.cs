@@ -33,41 +33,40 @@ namespace DalriRen.BLL
 
         public async Task<object> ToggleFavorite(int serverId)
         {
-            return await (Task<object>)RemoteServers.ToggleFavorite(LocalUserData.GetToken(), serverId);
+            return await RemoteServers.ToggleFavorite(LocalUserData.GetToken(), serverId);
         }
 
         private string GetLanguage()
         {
             // The stored language is split on '.' and the second part is taken, e.g. "ui.en" gives
             // "en". A value with no '.' throws here; a null value gives null.
-            string lang = LocalMiscData.GetSelectedLanguage()?.Split('.')[1];
-            return lang;
+            return LocalMiscData.GetSelectedLanguage()?.Split('.')[1];
         }
 
         public async Task<ResponseRoot<List<ServerGroup>>> GetAllServers()
         {
             // The token is read from local storage on every call, so signing out between calls
             // changes which servers come back.
-            var remoteserversdata = await RemoteServers.GetServers(LocalUserData.GetToken());
+            var remoteServersData = await RemoteServers.GetServers(LocalUserData.GetToken());
 
             try
             {
                 // A failed or missing response normally falls back to the cache. When a URL
                 // argument is set, the remote result is returned even though it failed.
-                if (remoteserversdata == null || !remoteserversdata.Status)
+                if (remoteServersData == null || !remoteServersData.Status)
                 {
                     if (!string.IsNullOrEmpty(Constants.UrlArgument)) {
                         try
                         {
                             // If the response is null this throws; the empty catch swallows it and
                             // null is returned to the caller.
-                            remoteserversdata.Data = remoteserversdata.Data
+                            remoteServersData.Data = remoteServersData.Data
                                 .Where(g => g.Servers != null && g.Servers.Any())
                                 .ToList();
-                            SetLocalData(remoteserversdata);
+                            SetLocalData(remoteServersData);
                         }
                         catch (Exception e) { }
-                        return remoteserversdata;
+                        return remoteServersData;
                     }
                     return GetLocalData();
                 }
@@ -76,14 +75,14 @@ namespace DalriRen.BLL
                 {
                     // Groups with no servers are dropped before caching, so the cache and the
                     // caller see the same filtered list.
-                    remoteserversdata.Data = remoteserversdata.Data
+                    remoteServersData.Data = remoteServersData.Data
                                     .Where(g => g.Servers != null && g.Servers.Any())
                                     .ToList();
 
-                    SetLocalData(remoteserversdata);
+                    SetLocalData(remoteServersData);
                 }
                 catch (Exception e) { }
-                return remoteserversdata;
+                return remoteServersData;
             }
             catch (Exception e)
             {
@@ -105,11 +104,10 @@ namespace DalriRen.BLL
             {
                 try
                 {
-                    string host = server.Ip;
                     int timeout = 3000;
                     // Ping.Send blocks, so it runs on the thread pool to keep the caller
                     // responsive; the timeout is 3000 ms.
-                    var reply = await Task.Run(() => myPing.Send(host, timeout));
+                    var reply = await Task.Run(() => myPing.Send(server.Ip, timeout));
                     if (reply.Status == IPStatus.Success)
                     {
                         server.ms = reply.RoundtripTime.ToString() + " ms";
@@ -175,8 +173,7 @@ namespace DalriRen.BLL
             {
                 // The platform token is built from the e-mail's local part and the current time,
                 // so each sign-in sends a different value.
-                var userData = await RemoteServers.AuthenticateAndGetSevers(PreparePlatformToken(email), email, password, GetOSDetails());
-                return userData;
+                return await RemoteServers.AuthenticateAndGetSevers(PreparePlatformToken(email), email, password, GetOSDetails());
             }
             catch (Exception e)
             {
@@ -285,7 +282,7 @@ namespace DalriRen.BLL
                     // When no upgrade offer comes back, the built-in default offer is stored
                     // instead.
                     var upgradeData = await IoC.Get<IUpdateFetcher>().FetchUpgradeData(userData.Data.Token);
-                    SetLocalData(userData, password, upgradeData ?? GetDummyUpgradeData());
+                    SetLocalData(userData, password, upgradeData ?? GetDefaultUpgradeData());
                 }
                 else
                 {
@@ -417,16 +414,16 @@ namespace DalriRen.BLL
             }
         }
 
-        private string GetDetailsString(string productname, string disversion, string osbuild)
+        private string GetDetailsString(string productname, string displayVersion, string osbuild)
         {
             StringBuilder stringBuilder = new StringBuilder();
             if (productname != null)
             {
                 stringBuilder.Append(productname).Append('_');
             }
-            if (disversion != null)
+            if (displayVersion != null)
             {
-                stringBuilder.Append(disversion).Append('_');
+                stringBuilder.Append(displayVersion).Append('_');
             }
             if (osbuild != null)
             {
@@ -443,15 +440,15 @@ namespace DalriRen.BLL
                 + DateTime.Now.ToString("MdyyyyHHmmss", CultureInfo.InvariantCulture);
         }
 
-        private UpgradeData GetDummyUpgradeData()
+        private UpgradeData GetDefaultUpgradeData()
         {
             return new UpgradeData()
             {
                 UpgradeProtocolData = new UpgradeProtocolData()
                 {
-                    Wireguard = DummyUpgradeFeatureData
+                    Wireguard = DefaultUpgradeFeatureData
                 },
-                UpgradeServerData = DummyUpgradeFeatureData
+                UpgradeServerData = DefaultUpgradeFeatureData
             };
         }
 
@@ -459,7 +456,7 @@ namespace DalriRen.BLL
         /// A new object is built on each read, so the two uses in the default offer do not share
         /// one instance.
         /// </summary>
-        private UpgradeFeatureData DummyUpgradeFeatureData => new UpgradeFeatureData()
+        private UpgradeFeatureData DefaultUpgradeFeatureData => new UpgradeFeatureData()
         {
             Title = "Upgrade Your Account",
             Text = "Feel the internet freedom with our 550 fastest servers in 60+ locations",
