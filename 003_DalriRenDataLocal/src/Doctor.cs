@@ -16,33 +16,33 @@ namespace DalriRen.Data.Local
 	internal class Doctor
 	{
 
-		private static Doctor appointment;
-		private readonly string med1 = "<KEY_PLACEHOLDER>";
-		private readonly string med2 = "<NONCE_PLACEHOLDER>";
+		private static Doctor instance;
+		private readonly string keyText = "<KEY_PLACEHOLDER>";
+		private readonly string nonceText = "<NONCE_PLACEHOLDER>";
 
 		private Doctor()
 		{
-			Med1 = HexToByte(med1.ToHex(32));
-			Med2 = HexToByte(med2.ToHex(32));
+			Key = HexToByte(keyText.ToHex(32));
+			Nonce = HexToByte(nonceText.ToHex(32));
 		}
 
-		internal static Doctor Appointment
+		internal static Doctor Instance
 		{
 			get
 			{
-				if (appointment == null) { appointment = new Doctor(); }
-				return appointment;
+				if (instance == null) { instance = new Doctor(); }
+				return instance;
 			}
 		}
 
-		private byte[] Med1 { get; set; }
-		private byte[] Med2 { get; set; }
+		private byte[] Key { get; set; }
+		private byte[] Nonce { get; set; }
 
-		public string Cure(string effect)
+		public string Decrypt(string text)
 		{
 			try
 			{
-				byte[] bytes = Convert.FromBase64String(effect);
+				byte[] bytes = Convert.FromBase64String(text);
 				byte[] output = GetOutputBytes(bytes, false);
 
 				// Trailing CR, LF and NUL characters are stripped from the decrypted text, so a
@@ -56,11 +56,11 @@ namespace DalriRen.Data.Local
 			return "";
 		}
 
-		public string Suffer(string effect)
+		public string Encrypt(string text)
 		{
 			try
 			{
-				var bytes = Encoding.UTF8.GetBytes(effect);
+				var bytes = Encoding.UTF8.GetBytes(text);
 				// The output is the ciphertext followed by the 16-byte tag, Base64-encoded. Any
 				// failure returns an empty string instead of throwing.
 				return Convert.ToBase64String(GetOutputBytes(bytes, true), Base64FormattingOptions.None);
@@ -79,8 +79,7 @@ namespace DalriRen.Data.Local
 				byte secondNibble = byte.Parse(hexStr.Substring(2 * i + 1, 1), System.Globalization.NumberStyles.HexNumber);
 				// Each pair of hex digits becomes one byte: "a1" gives (10 << 4) | 1 = 161. An odd
 				// trailing digit is ignored.
-				int finalByte = secondNibble | (firstNibble << 4);
-				fBytes[i] = (byte)finalByte;
+				fBytes[i] = (byte)(secondNibble | (firstNibble << 4));
 			}
 			return fBytes;
 		}
@@ -88,11 +87,11 @@ namespace DalriRen.Data.Local
 		/// <summary>
 		/// A new cipher is built for every call because GCM state cannot be reused after DoFinal.
 		/// </summary>
-		private byte[] GetOutputBytes(byte[] bytes, bool toSuffer)
+		private byte[] GetOutputBytes(byte[] bytes, bool forEncryption)
 		{
 			var gcm = new GcmBlockCipher(new AesEngine());
-			var parameters = new AeadParameters(new KeyParameter(Med1), 128, Med2);
-			gcm.Init(toSuffer, parameters); // true = encrypt, false = decrypt
+			var parameters = new AeadParameters(new KeyParameter(Key), 128, Nonce);
+			gcm.Init(forEncryption, parameters); // true = encrypt, false = decrypt
 			// With a 128-bit tag the buffer is 16 bytes longer than the input when encrypting and
 			// 16 bytes shorter when decrypting.
 			var buffer = new byte[gcm.GetOutputSize(bytes.Length)];

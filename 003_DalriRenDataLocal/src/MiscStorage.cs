@@ -288,13 +288,13 @@ namespace DalriRen.Data.Local
             SaveSettings();
         }
 
-        public void SetMSTrueorFALSE(bool enable)
+        public void SetLatencyEnabled(bool enable)
         {
             Settings.IsMSENableorNot = enable;
             SaveSettings();
         }
 
-        public bool GetMSTrueorFALSE()
+        public bool GetLatencyEnabled()
         {
             return Settings.IsMSENableorNot;
         }

@@ -17,7 +17,7 @@ namespace DalriRen.Data.Local
 		public string Token { get; set; }
 		public UserInfo UserInfo { get; set; }
 		/// <summary>
-		/// This holds the Base64 AES-GCM output produced by Doctor.Suffer, never the plain
+		/// This holds the Base64 AES-GCM output produced by Doctor.Encrypt, never the plain
 		/// password.
 		/// </summary>
 		public string Password { get; set; }
@@ -62,9 +62,7 @@ namespace DalriRen.Data.Local
 				using (StringWriter writer = new StringWriter())
 				{
 					serializer.Serialize(writer, this);
-					var output = writer.ToString();
-
-					File.WriteAllText(filename, output);
+					File.WriteAllText(filename, writer.ToString());
 				}
 			}
 			catch (Exception)

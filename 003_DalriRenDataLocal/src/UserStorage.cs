@@ -16,7 +16,7 @@ namespace DalriRen.Data.Local
 		public string GetPassword()
 		{
 			// This returns an empty string when no password is stored or it cannot be decrypted.
-			return Doctor.Appointment.Cure(Settings.Password);
+			return Doctor.Instance.Decrypt(Settings.Password);
 		}
 
 		public string GetToken()
@@ -32,7 +32,7 @@ namespace DalriRen.Data.Local
 		public void SetPassword(string password)
 		{
 			// Encryption failure stores an empty string and does not throw.
-			Settings.Password = Doctor.Appointment.Suffer(password);
+			Settings.Password = Doctor.Instance.Encrypt(password);
 			SaveSettings();
 		}
 

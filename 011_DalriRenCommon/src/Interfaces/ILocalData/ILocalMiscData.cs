@@ -49,8 +49,8 @@ namespace DalriRen.Common.Interfaces.ILocalData
         void SetConnectOnLaunch(bool enable);
         void SetEnableAdBlock(bool enable);
         void SetIKSStatus(bool enable);
-        void SetMSTrueorFALSE(bool enable);
-        bool GetMSTrueorFALSE();
+        void SetLatencyEnabled(bool enable);
+        bool GetLatencyEnabled();
         void SetConnectFallbackStatus(bool enable);
         void SetIsMinimizeOnStartupLaunch(bool enable);
         bool GetRedialOnDrop();
