@@ -59,8 +59,7 @@ namespace DalriRen.Data.Remote
         /// </summary>
         public string GetLanguage()
         {
-            var language = IoC.Get<ILocalMiscData>().GetSelectedLanguage()?.Split('.')[1];
-            return language;
+            return IoC.Get<ILocalMiscData>().GetSelectedLanguage()?.Split('.')[1];
         }
         /// <summary>
         /// Returns null and leaves Constants.PlatformToken unchanged when the email is null or
@@ -82,7 +81,7 @@ namespace DalriRen.Data.Remote
 
             // 4. Combine
             string token = $"{cleanEmail}_{timePart}_{simpleRandom}";
-            Constants.PlatformToken = token.ToString();
+            Constants.PlatformToken = token;
             return token;
         }
 
@@ -124,13 +123,13 @@ namespace DalriRen.Data.Remote
             }
         }
 
-        private string GetDetailsString(string productname, string disversion, string osbuild)
+        private string GetDetailsString(string productname, string displayVersion, string osbuild)
         {
             var retVal = new System.Text.StringBuilder();
             if (productname != null)
                 retVal.Append($"{productname}_");
-            if (disversion != null)
-                retVal.Append($"{disversion}_");
+            if (displayVersion != null)
+                retVal.Append($"{displayVersion}_");
             if (osbuild != null)
                 retVal.Append($"{osbuild}");
             // Example: "Windows 10 Pro", "22H2", "19045" gives "Windows 10 Pro_22H2_19045";
@@ -146,9 +145,7 @@ namespace DalriRen.Data.Remote
             {
                 var response = await client.GetAsync(url);
                 var responseString = await response?.Content?.ReadAsStringAsync();
-                var responseObject = responseString.FromJson<T>();
-
-                return responseObject;
+                return responseString.FromJson<T>();
             }
         }
 
@@ -158,8 +155,7 @@ namespace DalriRen.Data.Remote
             {
                 var response = await client.GetAsync(url);
                 var responseString = await response?.Content?.ReadAsStringAsync();
-                var responseObject = responseString.FromJson<T>();
-                return responseObject;
+                return responseString.FromJson<T>();
             }
         }
         private HttpClient GetClient(string token, Dictionary<string, object> headers = null, int timeoutInSeconds = 300)

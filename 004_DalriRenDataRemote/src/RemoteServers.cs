@@ -18,7 +18,7 @@ namespace DalriRen.Data.Remote
     public class RemoteServers : RemoteBase, IRemoteServers
     {
         private string AuthenticateUrl => BaseUrl + "/authenticate";
-        private string GetserversUrl => BaseUrl + "/servers";
+        private string GetServersUrl => BaseUrl + "/servers";
         private string FavoritesUrl => BaseUrl + "/favourites";
         private string FeedbackUrl => BaseUrl + "/feedback";
         private string NotificationUrl => BaseUrl + "/notifications";
@@ -36,7 +36,7 @@ namespace DalriRen.Data.Remote
         public async Task<ResponseRoot<List<ServerGroup>>> GetServers(string token)
         {
             string logFolder = @"C:\log1";
-            string _logFile = Path.Combine(logFolder, "log2.txt");
+            string logFile = Path.Combine(logFolder, "log2.txt");
 
             if (!Directory.Exists(logFolder))
             {
@@ -45,10 +45,10 @@ namespace DalriRen.Data.Remote
             try
             {
                 // --- SUCCESS LOG ---
-                var result = await (GetserversUrl + "?dev=1").WithOAuthBearerToken(token).WithHeaders(GetCommonHeaders())
+                var result = await (GetServersUrl + "?dev=1").WithOAuthBearerToken(token).WithHeaders(GetCommonHeaders())
                   .GetJsonAsync<ResponseRoot<List<ServerGroup>>>();
 
-                File.AppendAllText(_logFile,
+                File.AppendAllText(logFile,
                     $"{DateTime.Now} | SUCCESS Response:{Environment.NewLine}" +
                     $"{JsonConvert.SerializeObject(result.Product, Formatting.Indented)}{Environment.NewLine}"
                 );
@@ -58,7 +58,7 @@ namespace DalriRen.Data.Remote
             catch (Exception ex)
             {
                 // --- ERROR LOG ---
-                File.AppendAllText(_logFile,
+                File.AppendAllText(logFile,
                     $"{DateTime.Now} | ERROR: {ex.Message}{Environment.NewLine}" +
                     $"{ex.StackTrace}{Environment.NewLine}"
                 );
@@ -166,12 +166,10 @@ namespace DalriRen.Data.Remote
 
                 // Unlike the other calls, failures here are rethrown to the caller rather than
                 // turned into null.
-                var response = await AuthenticateUrl
+                return await AuthenticateUrl
                     .WithHeaders(GetCommonHeaders())
                     .PostJsonAsync(requestBody)
                     .ReceiveJson<ResponseRoot<UserData>>();
-
-                return response;
             }
 
             catch (FlurlHttpException ex)
@@ -256,7 +254,7 @@ namespace DalriRen.Data.Remote
             }
         }
 
-        private IFlurlClient GetUnsafeFlurlClient()
+        private IFlurlClient GetFlurlClient()
         {
             return new FlurlClient(new HttpClient(new HttpClientHandler()));
         }
@@ -266,12 +264,12 @@ namespace DalriRen.Data.Remote
         {
             try
             {
-                using (var unsafeClient = new FlurlClient(new HttpClient(new HttpClientHandler())))
+                using (var flurlClient = new FlurlClient(new HttpClient(new HttpClientHandler())))
                 {
                     string url = BaseUrl + "/subjects";
                     Console.WriteLine($"Calling URL: {url}");
 
-                    return await unsafeClient.Request(url)
+                    return await flurlClient.Request(url)
                                              .WithOAuthBearerToken(token)
                                              .WithHeaders(GetCommonHeaders())
                                              .GetJsonAsync<SubjectResponseRoot>();
@@ -296,7 +294,7 @@ namespace DalriRen.Data.Remote
         {
             try
             {
-                using (var unsafeClient = GetUnsafeFlurlClient())
+                using (var flurlClient = GetFlurlClient())
                 {
 
                     // API endpoint
@@ -312,7 +310,7 @@ namespace DalriRen.Data.Remote
                     // Reads the token from local storage rather than taking it as an argument like the
                     // other calls.
                     var token = IoC.Get<ILocalUserData>().GetToken();
-                    return await unsafeClient.Request(url)
+                    return await flurlClient.Request(url)
                                              .WithOAuthBearerToken(token)
                                              .WithHeaders(GetCommonHeaders())
                                              .PostJsonAsync(body)

@@ -39,10 +39,10 @@ namespace DalriRen.Data.Remote
             return null;
         }
 
-        public async Task<List<string>> SendAlertToServer(string token, string dnsList, string typeDesc, string protocol, string m)
+        public async Task<List<string>> SendAlertToServer(string token, string dnsList, string typeDesc, string protocol, string serverJson)
         {
             var responses = new List<string>();
-            string AlertUrl = $"{BaseUrl}/servers/alert";
+            string alertUrl = $"{BaseUrl}/servers/alert";
 
             try
             {
@@ -51,10 +51,10 @@ namespace DalriRen.Data.Remote
                     type = dnsList,
                     protocol = protocol,
                     type_desc = typeDesc,
-                    server = string.IsNullOrEmpty(m) ? (object)new { } : Newtonsoft.Json.JsonConvert.DeserializeObject<object>(m)
+                    server = string.IsNullOrEmpty(serverJson) ? (object)new { } : Newtonsoft.Json.JsonConvert.DeserializeObject<object>(serverJson)
                 };
 
-                var response = await AlertUrl
+                await alertUrl
                     .WithHeaders(new Dictionary<string, string>()
                     {
                     { "Accept", "application/json" },

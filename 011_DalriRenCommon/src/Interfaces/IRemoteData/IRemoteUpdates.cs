@@ -8,7 +8,7 @@ namespace DalriRen.Common.Interfaces.IRemoteData
     {
         Task<AppUpdate> FetchUpdates(string token);
         Task<ResponseRoot<UpgradeData>> FetchUpgradeData(string token);
-        Task<List<string>> SendAlertToServer(string token, string dnsList, string typeDesc, string protocol, string m);
+        Task<List<string>> SendAlertToServer(string token, string dnsList, string typeDesc, string protocol, string serverJson);
         Task<List<string>> IsServerReachable(string dnsList, int timeoutSeconds = 10);
     }
 }
