@@ -271,11 +271,11 @@ namespace DalriRen.ViewModel
             set
             {
                 recentServer = value;
-                // When the server has an IP and Constants.checkMS is set, its ms value is cleared
+                // When the server has an IP and Constants.HideLatency is set, its ms value is cleared
                 // on the same instance the caller passed in.
                 if (value != null && value.Ip != null)
 
-                    if (Constants.checkMS == true)
+                    if (Constants.HideLatency == true)
                     {
 
                         recentServer.ms = null;

@@ -15,7 +15,7 @@ namespace DalriRen.Common.Helpers
         public static string Email { get; set; }
         public static string Password { get; set; }
         public static string PlatformToken { get; set; }
-        public static bool checkMS { get; set; }
+        public static bool HideLatency { get; set; }
 
         #endregion
 
