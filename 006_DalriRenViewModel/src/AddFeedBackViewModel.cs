@@ -18,7 +18,7 @@ namespace DalriRen.ViewModel
         private Subject _selectedSubject;
         public ObservableCollection<Subject> _subjects = new ObservableCollection<Subject>();
         private string _suggestionText;
-        private string _PageHeading;
+        private string pageHeading;
         private ObservableCollection<ProductPackages> products;
         private ObservableCollection<ProductFeatures> features;
 
@@ -93,10 +93,10 @@ namespace DalriRen.ViewModel
         public string PageHeading
         {
             get
-            { return _PageHeading; }
+            { return pageHeading; }
             set
             {
-                _PageHeading = value;
+                pageHeading = value;
                 OnPropertyChanged(nameof(PageHeading));
             }
         }
@@ -141,9 +141,9 @@ namespace DalriRen.ViewModel
                     return;
                 }
                 Products = new ObservableCollection<ProductPackages>();
-                foreach (var server in myOffer?.Data)
+                foreach (var product in myOffer?.Data)
                 {
-                    Products.Add(server);
+                    Products.Add(product);
                 }
 
                 Products[0].IsSelected = true;

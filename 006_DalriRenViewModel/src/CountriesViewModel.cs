@@ -23,7 +23,7 @@ namespace DalriRen.ViewModel
                 // Takes the first collection whose name matches the current group or is "Servers",
                 // whichever comes first in collection order; if there is none, AllServers and
                 // ServerList both become null rather than empty.
-                AllServers = IoC.Get<ILocalServers>()?.GetServerCollection()?.FirstOrDefault(x => x.Name == ServerGroup || x.Name=="Servers")?.Servers; ;
+                AllServers = IoC.Get<ILocalServers>()?.GetServerCollection()?.FirstOrDefault(x => x.Name == ServerGroup || x.Name=="Servers")?.Servers;
                 ServerList = AllServers?.Where(x => x.Protocol == GetSelectedProtocolOnUI()).OrderBy(x => x.Country).GroupBy(x => x.Country).Select(x => PrepareCountryItem(x)).ToList();
             }
 
@@ -59,15 +59,12 @@ namespace DalriRen.ViewModel
         }
 
         #region Helpers
-        Server PrepareCountryItem(IGrouping<string, Server> server)
+        Server PrepareCountryItem(IGrouping<string, Server> countryServers)
         {
             // Prefers an enabled server as the country's representative and falls back to the
             // first server. The returned object is the server itself, so changes to it show
             // wherever that server is referenced.
-            var countryItem = server.FirstOrDefault(x => x.IsEnabled) ?? server.FirstOrDefault();
-            countryItem.Country = countryItem.Country;
-            countryItem.Enable = countryItem.Enable;
-            return countryItem;
+            return countryServers.FirstOrDefault(x => x.IsEnabled) ?? countryServers.FirstOrDefault();
         } 
         #endregion
     }

@@ -20,7 +20,6 @@ namespace DalriRen.ViewModel
 
         private IServersFetcher ServersFetcher { get; set; }
         private ILocalMiscData LocalMiscData { get; set; }
-        private Server smartserver;
         private Location actualLocation;
         private ICollection<Server> serverList;
         private Server lastConnectedServer;
@@ -68,7 +67,7 @@ namespace DalriRen.ViewModel
         /// </summary>
         public void SetRecentLocation()
         {
-            Server l = LocalMiscData.GetLastConnectedServer();
+            Server lastServer = LocalMiscData.GetLastConnectedServer();
             
 
                 if (RecentLocationList == null)
@@ -84,8 +83,8 @@ namespace DalriRen.ViewModel
                 {
                     locationList.Add(x);
                 });
-                if (l != null)
-                    locationList.Add(l);
+                if (lastServer != null)
+                    locationList.Add(lastServer);
                 RecentLocationList = new ObservableCollection<Server>(locationList);
 
 
@@ -101,8 +100,7 @@ namespace DalriRen.ViewModel
         /// </summary>
         private async void SetLocation(bool setActual = false, int retries = 3)
         {
-            var loc = await IoC.Get<ILocationFetcher>().FetchLocation();
-            var location = loc;
+            var location = await IoC.Get<ILocationFetcher>().FetchLocation();
             if (location != null)
             {
                 ExecuteOnUIThread(() =>
@@ -129,9 +127,9 @@ namespace DalriRen.ViewModel
                 });
 
 
-                // The candidates come from the countries view model's list, which is cast to
-                // IServersListViewModel. If that list is null, no smart server can be chosen.
-                var alllist = ((IServersListViewModel)IoC.Get<ICountriesViewModel>()).ServerList ?? new List<Server>();
+                // The candidates come from the countries view model's list. If that list is null,
+                // no smart server can be chosen.
+                var alllist = IoC.Get<ICountriesViewModel>().ServerList ?? new List<Server>();
 
                 var distanceAndSpeedList = alllist.ToList();
 
@@ -155,7 +153,7 @@ namespace DalriRen.ViewModel
                     }
 
                     SmartServerList.Clear();
-                    SmartServerList.Add(LocalMiscData.GetSmartConnectServer() ?? null);
+                    SmartServerList.Add(LocalMiscData.GetSmartConnectServer());
                     IoC.Get<ISmartConnectViewModel>().SmartServer = LocalMiscData.GetSmartConnectServer();
                 }
                 else
@@ -367,14 +365,13 @@ namespace DalriRen.ViewModel
                 {
                     // The server's IsFavourited value at execution time decides the action: true
                     // adds the server, false removes it.
-                    var current = (IRecommendedListViewModel)(this ?? IoC.Get<IRecommendedListViewModel>());
                     if (server.IsFavourited)
                     {
-                        current.AddToFavorites(server);
+                        AddToFavorites(server);
                     }
                     else
                     {
-                        current.RemoveFromFavorites(server);
+                        RemoveFromFavorites(server);
                     }
                 });
             }

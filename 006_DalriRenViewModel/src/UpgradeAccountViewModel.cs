@@ -15,7 +15,7 @@ namespace DalriRen.ViewModel
 {
     public class UpgradeAccountViewModel : DialogViewModel, IUpgradeAccountViewModel
     {
-        private string _PageHeading;
+        private string pageHeading;
         private ObservableCollection<ProductPackages> products;
         private ObservableCollection<ProductFeatures> features;
 
@@ -45,10 +45,10 @@ namespace DalriRen.ViewModel
         public string PageHeading
         {
             get
-            { return _PageHeading; }
+            { return pageHeading; }
             set
             {
-                _PageHeading = value;
+                pageHeading = value;
                 OnPropertyChanged(nameof(PageHeading));
             }
         }
@@ -93,9 +93,9 @@ namespace DalriRen.ViewModel
                     return;
                 }
                 Products = new ObservableCollection<ProductPackages>();
-                foreach (var server in myOffer?.Data)
+                foreach (var product in myOffer?.Data)
                 {
-                    Products.Add(server);
+                    Products.Add(product);
                 }
 
                 Products[0].IsSelected = true; 

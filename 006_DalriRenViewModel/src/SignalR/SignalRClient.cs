@@ -46,7 +46,7 @@ namespace DalriRen.ViewModel.SignalR
             try
             {
 
-                string url = $"http://localhost:{port}" + "";
+                string url = $"http://localhost:{port}";
                 if (Connection != null)
                 {
                     // The closed connection is let go of, and its Closed starts no other reconnect.
