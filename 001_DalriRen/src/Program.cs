@@ -12,7 +12,6 @@ namespace DalriRen
     {
         private const string APP_GUID = "8C9EED5B-604B-4700-866A-6A9606527CC6";
         private const string UNIQUE_APP_NAME = "F7ADS2TDE9SFT7VCP4NAF2A1S4TAE7S8TBVDPEN5FAA3S0T3EFS6T1V4PDN4F8";
-        private Window MainWindow => MainWindow;
 
         protected Program()
         {

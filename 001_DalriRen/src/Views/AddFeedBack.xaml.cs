@@ -31,7 +31,6 @@ namespace DalriRen.Views
             this.Loaded += AddFeedBack_Loaded;
         }
 
-        private Storyboard _loaderAnimation;
         private Storyboard loaderStoryboard;
         /// <summary>
         /// Nothing awaits this async void handler, so errors stop here and are shown; finally
@@ -171,7 +170,6 @@ namespace DalriRen.Views
         }
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var vm = this.DataContext as DalriRen.ViewModel.AddFeedBackViewModel;
         }
 
 
@@ -182,7 +180,7 @@ namespace DalriRen.Views
 
 
 
-        private async void Submit_Click_new_Button(object sender, RoutedEventArgs e)
+        private async void Submit_Click(object sender, RoutedEventArgs e)
         {
             try
             {

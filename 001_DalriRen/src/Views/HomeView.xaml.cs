@@ -74,7 +74,6 @@ namespace DalriRen.Views
             {
                 return;
             }
-            ;
             // Loaded priority defers opening until layout has run, so the popup is placed against
             // an already measured button.
             Dispatcher.InvokeAsync(() =>
@@ -115,16 +114,16 @@ namespace DalriRen.Views
         /// </summary>
         public bool ShowFeedbackPopup()
         {
-            var View = new AddFeedBack();
-            var viewModel = IoC.Get<IMainViewModel>();
-            var addFeedBackViewModel = new AddFeedBackViewModel(View, viewModel);
+            var view = new AddFeedBack();
+            var mainViewModel = IoC.Get<IMainViewModel>();
+            var addFeedBackViewModel = new AddFeedBackViewModel(view, mainViewModel);
 
             // The window shown is the view model's own view (the view model made itself its
             // Context), so what the view model does to its view reaches this window.
-            View.Owner = Application.Current.MainWindow;
-            View.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            View.ShowInTaskbar = false;
-            View.Show();
+            view.Owner = Application.Current.MainWindow;
+            view.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            view.ShowInTaskbar = false;
+            view.Show();
             return true;
         }
     }
