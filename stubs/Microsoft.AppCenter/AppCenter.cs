@@ -1,6 +1,6 @@
 // STAND-IN: Microsoft.AppCenter, Microsoft.AppCenter.Analytics and Microsoft.AppCenter.Crashes are
 // not served by any registry here. This is a plain stand-in for that diagnostics service with only
-// the members AppCenterManager (007) calls: it keeps the enabled state and user id in memory and
+// the members AppCenterManager (DalriRen.Diagnostics) calls: it keeps the enabled state and user id in memory and
 // writes tracked errors to the trace log instead of sending them anywhere.
 using System;
 using System.Diagnostics;

@@ -1,7 +1,7 @@
 // STAND-IN: the SignalR 2 server (Microsoft.AspNet.SignalR.Core) and the OWIN self-host
 // (Owin, Microsoft.Owin.Hosting) cannot be restored from any registry here, and no served package
 // speaks the SignalR 2 protocol. This is a plain stand-in with only the members the VPN service
-// (013) calls. It does not listen on the network: WebApp.Start checks the address and runs the
+// (DalriRen.Service) calls. It does not listen on the network: WebApp.Start checks the address and runs the
 // startup, hubs are called in-process, and what the service sends to its clients is handed to the
 // HubConnectionContext.MessageSent event instead of a connection.
 using Microsoft.AspNet.SignalR.Hubs;

@@ -1,6 +1,6 @@
 // STAND-IN: the provider's REST API (https://api.vpnprovider.example/v2), its location service
 // (ip-api.com) and the connectivity probe cannot be reached from here. This is a plain stand-in of
-// that sign-in service: an HttpListener on 127.0.0.1 that answers the routes part 004 calls, in the
+// that sign-in service: an HttpListener on 127.0.0.1 that answers the routes DalriRen.Data.Remote calls, in the
 // JSON shapes the models read. Answers are computed from the request and from data.json (users,
 // server groups, products, subjects): a wrong password gets the "Invalid Credentials" reply, a
 // missing field its "required" reply, a missing or unknown bearer token gets 401, sign-ups and favourites are kept in memory.
