@@ -28,7 +28,7 @@ namespace DalriRen.Views
 
         private void CloseTimer_Tick(object sender, EventArgs e)
         {
-            myPopover.IsOpen = false;
+            feedbackPopover.IsOpen = false;
             closeTimer.Stop();
         }
 
@@ -78,9 +78,9 @@ namespace DalriRen.Views
             // an already measured button.
             Dispatcher.InvokeAsync(() =>
             {
-                myPopover.HorizontalOffset = 123;
-                myPopover.VerticalOffset = 25;
-                myPopover.IsOpen = true;
+                feedbackPopover.HorizontalOffset = 123;
+                feedbackPopover.VerticalOffset = 25;
+                feedbackPopover.IsOpen = true;
                 Properties.Settings.Default.HasPopoverShown = true;
                 Properties.Settings.Default.Save();
 
@@ -92,7 +92,7 @@ namespace DalriRen.Views
                     closeTimer.Interval = TimeSpan.FromSeconds(10);
                     closeTimer.Tick += (s, e) =>
                     {
-                        myPopover.IsOpen = false;
+                        feedbackPopover.IsOpen = false;
                         closeTimer.Stop();
                     };
                 }
