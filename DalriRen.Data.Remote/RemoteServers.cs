@@ -23,7 +23,7 @@ namespace DalriRen.Data.Remote
         private string FeedbackUrl => BaseUrl + "/feedback";
         private string NotificationUrl => BaseUrl + "/notifications";
         private string SignupUrl => BaseUrl + "/signup";
-        private string GetVersionLive => BaseUrl + "/app/version";
+        private string LiveVersionUrl => BaseUrl + "/app/version";
         /// <summary>
         /// The download URL is prefixed to the file name returned by the version endpoint.
         /// </summary>
@@ -91,12 +91,12 @@ namespace DalriRen.Data.Remote
             catch { return null; }
         }
 
-        public async Task<ResponseRoot<AppVersionData>> GetVersionLiveFun(string token)
+        public async Task<ResponseRoot<AppVersionData>> GetLiveVersion(string token)
         {
             try
             {
                 // Only the platform header is sent here, not the full common header set.
-                var result = await GetVersionLive.WithOAuthBearerToken(token).WithHeaders(GetCommonHeadersPlatform())
+                var result = await LiveVersionUrl.WithOAuthBearerToken(token).WithHeaders(GetCommonHeadersPlatform())
                      .GetJsonAsync<ResponseRoot<AppVersionData>>();
                 // Throws inside the try if Data is null, which also ends in a null return.
                 result.Data.FileName = DownloadBaseUrlLive + result.Data.FileName;

@@ -9,7 +9,7 @@ namespace DalriRen.Common.Interfaces.IRemoteData
         Task<ResponseRoot<List<ServerGroup>>> GetServers(string token);
         Task<object> ToggleFavorite(string token, int serverId);
         Task<ResponseRoot<List<NotificationData>>> GetNotifications(string token);
-        Task<ResponseRoot<AppVersionData>> GetVersionLiveFun(string token);
+        Task<ResponseRoot<AppVersionData>> GetLiveVersion(string token);
         Task<object> SendFeedback(int rating, int serverId, string serverIp, string protocol, string platformToken, string token);
         Task<ResponseRoot<UserData>> SignUp(string email, string password, string name);
         Task<ResponseRoot<UserData>> AuthenticateAndGetSevers(string platformToken, string email, string password, string osDetails);
