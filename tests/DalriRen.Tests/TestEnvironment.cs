@@ -42,6 +42,11 @@ namespace DalriRen.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
             Environment.SetEnvironmentVariable("LOCALAPPDATA", Folder);
 
+            // Mono closes its network-change socket when the last handler goes, and closes the same
+            // descriptor again when that socket's handle is finalized, which can close a file or
+            // socket opened since. One handler kept for the whole run keeps that socket open.
+            System.Net.NetworkInformation.NetworkChange.NetworkAddressChanged += (sender, e) => { };
+
             Api = new ApiServer(FreePort());
             Api.Start();
             Environment.SetEnvironmentVariable("DALRIREN_API_URL", Api.ApiUrl);
